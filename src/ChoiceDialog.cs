@@ -10,6 +10,9 @@ public sealed partial class ChoiceDialog : Form
         Ignore = 3,
         No = 4,
         Cancel = 5,
+        // The first two buttons answer for every remaining question.
+        YesToAll = Retry,
+        NoToAll = Ignore,
     }
 
     private ChoiceDialog(Form owner, string text)

@@ -1,6 +1,9 @@
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using MTCommon.Extensions;
+using CalvaRa.Properties;
 
 public sealed partial class CompactInputForm : Form
 {
@@ -35,6 +38,33 @@ public sealed partial class CompactInputForm : Form
             secondLabel.Text = ResourceStrings.LookupString(843914167);
             thirdLabel.Text = ResourceStrings.LookupString(843914054);
         }
+    }
+
+    /// <summary>
+    /// Stores the new password's hash when the entries hold; otherwise says why and stays open
+    /// </summary>
+    private void okButton_Click(object sender, EventArgs e)
+    {
+        // Entries are trimmed as TextInputDialog trims the password it checks.
+        string password = secondTextBox.Text.Trim();
+        string message = null;
+        if (!_compact && firstTextBox.Text.Trim().GetMD5Hash() != Settings.Default.AdminPassword)
+            message = "The old password is not correct.";
+        else if (password == string.Empty)
+            message = "The password cannot be empty.";
+        else if (password != thirdTextBox.Text.Trim())
+            message = "The passwords do not match.";
+
+        if (message != null)
+        {
+            MessageBox.Show(this, message, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            return;
+        }
+
+        Settings.Default.AdminPassword = password.GetMD5Hash();
+        Settings.Default.Save();
+        _confirmed = true;
+        DialogResult = DialogResult.OK;
     }
 
     protected override void Dispose(bool disposing)

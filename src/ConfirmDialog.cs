@@ -2,6 +2,12 @@ using System.Windows.Forms;
 
 public sealed partial class ConfirmDialog : Form
 {
+    private ConfirmDialog(string message, string version)
+    {
+        InitializeComponent();
+        lblMessage.Text = message + System.Environment.NewLine + version;
+    }
+
     protected bool IsChecked() => chkUpdate.Checked;
 
     public static bool ShowConfirm(Form frm, string message, string version)

@@ -10,6 +10,11 @@ public sealed partial class DeviceLogForm : Form
 {
     private System.ComponentModel.IContainer components;
 
+    public DeviceLogForm()
+    {
+        InitializeComponent();
+    }
+
     private void okButton_Click(object sender, EventArgs e)
     {
         Close();

@@ -1878,6 +1878,14 @@ public sealed partial class MainForm : Form
     }
 
     /// <summary>
+    /// Writes a logger's alarm to the device log
+    /// </summary>
+    private void ShowAlarm(WirelessAlarmEventArgs e)
+    {
+        this.DeviceError(e.Device, e.ToString());
+    }
+
+    /// <summary>
     /// Handles the Realtime data retrieved event for all the MiWi Devices
     /// </summary>
     /// <param name="sender"></param>
@@ -3397,7 +3405,7 @@ public sealed partial class MainForm : Form
             return;
         }
 
-        ManagerListDialog dialog = new ManagerListDialog(this.ManagerList);
+        AboutDialog dialog = new AboutDialog(this.ManagerList);
         dialog.Owner = this;
         dialog.ShowDialog();
     }
@@ -3454,7 +3462,8 @@ public sealed partial class MainForm : Form
         System.Configuration.Configuration configuration = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.PerUserRoamingAndLocal);
         // The saved configuration is copied to a backup that UpgradeSettings restores if the file
         // becomes corrupt.
-        File.Copy(configuration.FilePath, configuration.FilePath + ResourceStrings.LookupString(843921203), true);
+        if (File.Exists(configuration.FilePath))
+            File.Copy(configuration.FilePath, configuration.FilePath + ResourceStrings.LookupString(843921203), true);
 
         this.bindingSource.Dispose();
         this.ManagerList.Clear();

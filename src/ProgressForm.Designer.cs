@@ -149,7 +149,7 @@ public partial class ProgressForm : Form
     public static void SetMaximum(int value)
     {
         if (IsActive())
-            GetCurrentForm().Invoke(new MethodInvoker( delegate { GetCurrentForm().progressBar.Value = value; }));
+            GetCurrentForm().Invoke(new MethodInvoker( delegate { GetCurrentForm().progressBar.Maximum = value; }));
     }
 
     /// <summary>

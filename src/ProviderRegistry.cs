@@ -1,6 +1,6 @@
 internal static class ProviderRegistry
 {
-    private static ApplicationProvider _provider = new DefaultApplicationProvider();
+    private static ApplicationProvider _provider = new ApplicationMetadata();
 
     public static ApplicationProvider GetProvider()
     {

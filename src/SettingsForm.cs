@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using CalvaRa.Properties;
 using System.Reflection;
 using System.ComponentModel;
-using EvreraTech;
+using VelleNix;
 
 public sealed class SettingsForm : Form
 {

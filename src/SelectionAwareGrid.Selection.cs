@@ -1,0 +1,120 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using VelleNix;
+
+public sealed partial class SelectionAwareGrid
+{
+    /// <summary>
+    /// Keeps the vertical scroll bar shown, disabled while every row fits
+    /// </summary>
+    private void VerticalScrollBar_VisibleChanged(object sender, EventArgs e)
+    {
+        if (VerticalScrollBar.Visible)
+            return;
+
+        int width = VerticalScrollBar.Width;
+        VerticalScrollBar.Location = new Point(ClientRectangle.Width - width - 1, 1);
+        VerticalScrollBar.Size = new Size(width, ClientRectangle.Height - 2);
+        VerticalScrollBar.Enabled = false;
+        VerticalScrollBar.Show();
+    }
+
+    private void VerticalScrollBar_EnabledChanged(object sender, EventArgs e)
+    {
+        if (!VerticalScrollBar.Visible)
+            VerticalScrollBar_VisibleChanged(sender, e);
+    }
+
+    /// <summary>
+    /// The serial number of the logger a row shows, 0 when it shows none
+    /// </summary>
+    private static ulong GetSerialNumber(DataGridViewRow row)
+    {
+        MiWiDevice device = row.DataBoundItem as MiWiDevice;
+        ulong serialNumber;
+        if (device == null || !ulong.TryParse(device.SerialNumber, out serialNumber))
+            return 0;
+        return serialNumber;
+    }
+
+    /// <summary>
+    /// Paints the row of an offline logger gray; returns whether it is gray
+    /// </summary>
+    private static bool PaintGray(DataGridViewRow row)
+    {
+        MiWiDevice device = row.DataBoundItem as MiWiDevice;
+        bool offline = device != null && device.OnlineStatus == enumDeviceOnlineStatus.Offline;
+        Color color = offline ? Color.Gray : Color.Empty;
+        if (row.DefaultCellStyle.BackColor != color)
+            row.DefaultCellStyle.BackColor = color;
+        return offline;
+    }
+
+    /// <summary>
+    /// Remembers the selected loggers by serial number
+    /// </summary>
+    private void StoreSelection()
+    {
+        _selectedSerialNumbers.Clear();
+        foreach (DataGridViewRow row in SelectedRows)
+            _selectedSerialNumbers.Add(GetSerialNumber(row));
+    }
+
+    /// <summary>
+    /// Selects the remembered loggers again, wherever their rows now are; gray rows stay unselected
+    /// </summary>
+    private void RestoreSelection()
+    {
+        _suspendSelectionTracking = true;
+        try
+        {
+            foreach (DataGridViewRow row in Rows)
+            {
+                bool selected = !PaintGray(row) && _selectedSerialNumbers.Contains(GetSerialNumber(row));
+                if (row.Selected != selected)
+                    row.Selected = selected;
+            }
+        }
+        finally
+        {
+            _suspendSelectionTracking = false;
+        }
+    }
+
+    private void RaiseMouseSelection(MouseEventArgs e)
+    {
+        if (_mouseSelectionHandler != null)
+            _mouseSelectionHandler(this, e, _lastHitTest, _lastMouseLocation);
+    }
+
+    /// <summary>
+    /// Adds a handler for a right click on the grid
+    /// </summary>
+    public void AddMouseSelectionHandler(MouseSelectionHandler handler)
+    {
+        _mouseSelectionHandler += handler;
+    }
+
+    /// <summary>
+    /// Brings the rows in line with the list: offline loggers gray and unselected, the rest
+    /// selected as remembered
+    /// </summary>
+    public void UpdateSelection()
+    {
+        RestoreSelection();
+        StoreSelection();
+    }
+
+    /// <summary>
+    /// Forgets the selection and scrolls back to the first row
+    /// </summary>
+    public void ResetView()
+    {
+        _selectedSerialNumbers.Clear();
+        RestoreSelection();
+        if (Rows.Count > 0)
+            FirstDisplayedScrollingRowIndex = 0;
+        Invalidate();
+    }
+}
