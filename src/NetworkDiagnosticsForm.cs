@@ -72,15 +72,15 @@ public sealed class NetworkDiagnosticsForm : Form
 
         this.AvailableManagers = managers;
 
+        // The page is captured while it is still in the control. The selection handler removes it
+        // and needs this reference to add it back; binding the list below can already run it.
+        SpecificBeaconTab = tabControl.TabPages[1];
+
         this.cbComPort.DataSource = this.AvailableManagers;
         // The first connection is selected only if one exists, so an empty list leaves the
         // selection empty.
         if (cbComPort.Items.Count > 0)
             cbComPort.SelectedIndex = 0;
-
-        // The page is captured while it is still in the control. The selection handler removes it
-        // and needs this reference to add it back.
-        SpecificBeaconTab = tabControl.TabPages[1];
 
         cbNetworkBeaconsAutoSize.Checked = true;
     }

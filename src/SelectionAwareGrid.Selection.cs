@@ -6,24 +6,18 @@ using VelleNix;
 public sealed partial class SelectionAwareGrid
 {
     /// <summary>
-    /// Keeps the vertical scroll bar shown, disabled while every row fits
+    /// Keeps the vertical scroll bar disabled while every row fits
     /// </summary>
     private void VerticalScrollBar_VisibleChanged(object sender, EventArgs e)
     {
-        if (VerticalScrollBar.Visible)
-            return;
-
-        int width = VerticalScrollBar.Width;
-        VerticalScrollBar.Location = new Point(ClientRectangle.Width - width - 1, 1);
-        VerticalScrollBar.Size = new Size(width, ClientRectangle.Height - 2);
-        VerticalScrollBar.Enabled = false;
-        VerticalScrollBar.Show();
+        bool needed = VerticalScrollBar.Visible && DisplayedRowCount(false) < RowCount;
+        if (VerticalScrollBar.Enabled != needed)
+            VerticalScrollBar.Enabled = needed;
     }
 
     private void VerticalScrollBar_EnabledChanged(object sender, EventArgs e)
     {
-        if (!VerticalScrollBar.Visible)
-            VerticalScrollBar_VisibleChanged(sender, e);
+        VerticalScrollBar_VisibleChanged(sender, e);
     }
 
     /// <summary>

@@ -108,6 +108,20 @@ internal static class TestSupport
         return dialog => Get<Button>(dialog, buttonField).PerformClick();
     }
 
+    /// <summary>
+    /// The checkout the tests run from
+    /// </summary>
+    internal static string RepositoryRoot
+    {
+        get
+        {
+            string path = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(path, "CalvaRa.slnx")))
+                path = Path.GetDirectoryName(path);
+            return path;
+        }
+    }
+
     internal static string NewTempDirectory()
     {
         string path = Path.Combine(Path.GetTempPath(), "calvara-tests-" + Guid.NewGuid().ToString("N"));
