@@ -175,6 +175,7 @@ namespace VelleNix.Communications
         private readonly List<PacketDirection> receivers = new List<PacketDirection>();
         private readonly object sync = new object();
         private bool packetsScheduled;
+        private readonly HashSet<MiWiDevice> attached = new HashSet<MiWiDevice>();
         private string debugText = string.Empty;
 
         internal MiWiManager(StationFile station)
@@ -297,6 +298,10 @@ namespace VelleNix.Communications
                     if (!device.COMConnected)
                         continue;
                     device.OnAnnounced();
+                    // A logger already attached answers, but is not reported again.
+                    lock (sync)
+                        if (!attached.Add(device))
+                            continue;
                     LoggerConnectionChangedEventHandler handler = LoggerAttached;
                     if (handler != null)
                         Utils.SafeRaise("LoggerAttached", () => handler(device));
@@ -371,6 +376,8 @@ namespace VelleNix.Communications
 
         internal void RaiseLoggerRemoved(MiWiDevice device)
         {
+            lock (sync)
+                attached.Remove(device);
             LoggerConnectionChangedEventHandler handler = LoggerRemoved;
             if (handler != null)
                 Utils.SafeRaise("LoggerRemoved", () => handler(device));
