@@ -5,6 +5,8 @@ using VelleNix;
 
 public sealed partial class SelectionAwareGrid
 {
+    private bool _restorePending;
+
     /// <summary>
     /// Keeps the vertical scroll bar disabled while every row fits
     /// </summary>
@@ -56,9 +58,30 @@ public sealed partial class SelectionAwareGrid
     }
 
     /// <summary>
-    /// Selects the remembered loggers again, wherever their rows now are; gray rows stay unselected
+    /// Puts the remembered selection back. Rows that are not to be selected (gray ones too) are
+    /// deselected at once; the remembered ones are selected again once the grid is done changing:
+    /// Mono reports a row it is about to remove as deselected while the row is still there, and a
+    /// row selected again then stays in the grid's selection after it is gone
     /// </summary>
     private void RestoreSelection()
+    {
+        ApplySelection(!IsHandleCreated);
+        if (IsHandleCreated && !_restorePending && !Disposing && !IsDisposed)
+        {
+            _restorePending = true;
+            BeginInvoke(new MethodInvoker(() =>
+            {
+                _restorePending = false;
+                if (!IsDisposed)
+                    ApplySelection(true);
+            }));
+        }
+    }
+
+    /// <summary>
+    /// Deselects the rows that are not remembered and, if asked, selects those that are
+    /// </summary>
+    private void ApplySelection(bool select)
     {
         _suspendSelectionTracking = true;
         try
@@ -66,7 +89,7 @@ public sealed partial class SelectionAwareGrid
             foreach (DataGridViewRow row in Rows)
             {
                 bool selected = !PaintGray(row) && _selectedSerialNumbers.Contains(GetSerialNumber(row));
-                if (row.Selected != selected)
+                if (row.Selected != selected && (select || !selected))
                     row.Selected = selected;
             }
         }
@@ -96,7 +119,7 @@ public sealed partial class SelectionAwareGrid
     /// </summary>
     public void UpdateSelection()
     {
-        RestoreSelection();
+        ApplySelection(true);
         StoreSelection();
     }
 

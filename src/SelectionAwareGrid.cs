@@ -79,7 +79,10 @@ public sealed partial class SelectionAwareGrid : DataGridView
                 }
             }
         }
-        base.OnMouseDown(e);
+        // Mono's grid selects the row under a right click as under a left one; .NET leaves the
+        // right click to the code above.
+        if (e.Button != MouseButtons.Right)
+            base.OnMouseDown(e);
     }
 
     protected override void OnKeyDown(KeyEventArgs e)
