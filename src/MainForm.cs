@@ -951,6 +951,9 @@ public sealed partial class MainForm : Form
         this.filterTextBox.Margin = new Padding(3, 0, 3, 0);
         this.filterTextBox.Name = ResourceStrings.LookupString(843909736);
         this.filterTextBox.Size = new Size(100, 41);
+        // Mono sizes a tool strip text box by its text, so an empty one is zero wide; .NET keeps the
+        // width above.
+        this.filterTextBox.TextBox.MinimumSize = new Size(100, 0);
         this.filterTextBox.ToolTipText = ResourceStrings.LookupString(843909638);
         this.filterTextBox.TextChanged += new EventHandler(this.filterTextBox_TextChanged);
         //
@@ -2385,6 +2388,8 @@ public sealed partial class MainForm : Form
         // edited. CellEndEdit turns them back on.
         this.bindingSource.RaiseListChangedEvents = false;
 
+        // Mono keeps a read-only row's cells read-only; .NET lifts the row's state for the cell.
+        deviceDataGridView.Rows[e.RowIndex].ReadOnly = false;
         deviceDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].ReadOnly = false;
         deviceDataGridView.CurrentCell = deviceDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex];
         // The input length follows the device's ID length, not the designer's 16.
@@ -2529,8 +2534,8 @@ public sealed partial class MainForm : Form
     void MainForm_KeyDown(object sender, KeyEventArgs e)
     {
         // KeyPreview lets the form see Ctrl+F before the grid. The key press is suppressed so no
-        // control also handles it.
-        if (e.Modifiers == Keys.Control && e.KeyValue == (char)Keys.F)
+        // control also handles it. KeyCode, not KeyValue: Mono's KeyValue carries the modifiers.
+        if (e.Modifiers == Keys.Control && e.KeyCode == Keys.F)
         {
             e.SuppressKeyPress = true;
             this.filterTextBox.Focus();
@@ -2829,11 +2834,12 @@ public sealed partial class MainForm : Form
     }
 
     /// <summary>
-    /// Keeps a single selected device from being dropped as offline
+    /// Keeps the device of the gray row the menu was opened on from being dropped as offline; a
+    /// gray row is never selected, so the device comes from the item's Tag
     /// </summary>
     void KeepDevice_Click(object sender, EventArgs e)
     {
-        MiWiDevice[] selected = this.GetSelectedRows();
+        MiWiDevice[] selected = { (MiWiDevice)this.contextKeepDevice.Tag };
         lock (this.missingDevices)
         {
             if (selected.Length == 1)
@@ -3461,7 +3467,7 @@ public sealed partial class MainForm : Form
 
         System.Configuration.Configuration configuration = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.PerUserRoamingAndLocal);
         // The saved configuration is copied to a backup that UpgradeSettings restores if the file
-        // becomes corrupt.
+        // becomes corrupt. Mono saves elsewhere than the path it reports here: nothing to copy then.
         if (File.Exists(configuration.FilePath))
             File.Copy(configuration.FilePath, configuration.FilePath + ResourceStrings.LookupString(843921203), true);
 
