@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using CalvaRa.Properties;
 using VelleNix;
+using VelleNix.Communications;
 
 /// <summary>
 /// The main window as Main creates it, with a station from the example file
@@ -15,9 +17,10 @@ internal sealed class MainFormHarness : IDisposable
     internal readonly string Folder;
 
     /// <summary>
-    /// Starts the main window with the example station; its packets are left out unless asked for
+    /// Starts the main window with the example station; its packets are left out unless asked for,
+    /// and a test may change the station file first
     /// </summary>
-    internal MainFormHarness(bool withStation = true, bool withPackets = false)
+    internal MainFormHarness(bool withStation = true, bool withPackets = false, Action<XDocument> editStation = null)
     {
         Folder = TestSupport.NewTempDirectory();
         Settings.Default.Reset();
@@ -29,11 +32,15 @@ internal sealed class MainFormHarness : IDisposable
         Settings.Default.Save();
 
         string station = null;
+        int supported = 0;
         if (withStation)
         {
             XDocument document = XDocument.Load(Path.Combine(TestSupport.RepositoryRoot, "stubs", "station.xml"));
             if (!withPackets)
                 document.Root.Elements("packet").Remove();
+            if (editStation != null)
+                editStation(document);
+            supported = document.Root.Elements("logger").Count(logger => (string)logger.Attribute("supported") != "no");
             station = Path.Combine(Folder, "station.xml");
             document.Save(station);
         }
@@ -42,7 +49,7 @@ internal sealed class MainFormHarness : IDisposable
         Form = new MainForm();
         Form.Show();
         if (withStation)
-            TestSupport.PumpUntil(() => Grid.Rows.Count == 5);
+            TestSupport.PumpUntil(() => Grid.Rows.Count == supported);
     }
 
     internal SelectionAwareGrid Grid
@@ -66,19 +73,34 @@ internal sealed class MainFormHarness : IDisposable
     /// </summary>
     internal void Select(params string[] serialNumbers)
     {
+        // The grid keeps what is selected while the left button is down and puts back its kept
+        // selection after any other change.
+        FieldInfo leftMouseDown = typeof(SelectionAwareGrid).GetField("_leftMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
+        leftMouseDown.SetValue(Grid, true);
         Grid.ClearSelection();
         foreach (DataGridViewRow row in Grid.Rows)
             if (serialNumbers.Contains(((MiWiDevice)row.DataBoundItem).SerialNumber))
                 row.Selected = true;
-        TestSupport.Call(Grid, "StoreSelection");
+        leftMouseDown.SetValue(Grid, false);
     }
 
     public void Dispose()
     {
+        // Logger commands still running on the stand-in's threads end while this window listens.
+        TestSupport.Pump(200);
+        // The station search's events are static: a closed window left on them would keep the next
+        // window from hearing of its station and its unsupported loggers.
+        CommManager.InterfaceAttached -= Handler<DeviceProviderChangedDelegate>("CommManager_InterfaceAttached");
+        CommManager.ExceptionThrown -= Handler<IDeviceProviderExceptionEventHandler>("CommManager_ExceptionThrown");
+        Environment.SetEnvironmentVariable("STATION_FILE", null);
         Logger.SetShuttingDown(true);
         Form.Close();
         Form.Dispose();
         Logger.SetShuttingDown(false);
-        Environment.SetEnvironmentVariable("STATION_FILE", null);
+    }
+
+    private T Handler<T>(string method) where T : class
+    {
+        return Delegate.CreateDelegate(typeof(T), Form, typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)) as T;
     }
 }
