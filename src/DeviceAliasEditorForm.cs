@@ -111,6 +111,7 @@ public sealed class DeviceAliasEditorForm : Form
         alias.Alias = text;
         alias.ChannelUnits = _selectedDevice.Channels.Select(channel => new ChannelUnit { ChannelName = channel.Name, DisplayUnit = channel.DisplayUnit.Base }).ToList();
         _aliases.Add(alias);
+        aliasGrid.CurrentCell = aliasGrid.Rows[_aliases.IndexOf(alias)].Cells[0];
     }
 
     private void renameButton_Click(object sender, EventArgs e)

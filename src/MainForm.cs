@@ -1937,11 +1937,11 @@ public sealed partial class MainForm : Form
             return new double?[device.Channels.Count];
 
         double?[] readings = new double?[device.Channels.Count];
-        // Every channel is converted with the sensor unit of channel 0, into the display unit the
+        // Every channel is converted with its own sensor unit, into the display unit the
         // alias sets for that channel. The result array is sized by channel count. More channel
         // values than channels, or fewer alias units, throws.
         for (int i = 0; i < rdng.ChannelValues.Count; i++)
-            readings[i] = device.Channels[0].SensorUnit.Convert(rdng.ChannelValues[i].Value, Unit.GetUnitFromBase(alias.ChannelUnits[i].DisplayUnit));
+            readings[i] = device.Channels[i].SensorUnit.Convert(rdng.ChannelValues[i].Value, Unit.GetUnitFromBase(alias.ChannelUnits[i].DisplayUnit));
 
         return readings;
     }

@@ -55,6 +55,8 @@ internal static partial class AliasSyncWorker
 
     private static List<DeviceAlias> _notifyDevices = new List<DeviceAlias>();
 
+    private static bool _aliasesChanged;
+
     static AliasSyncWorker()
     {
         try
@@ -75,42 +77,43 @@ internal static partial class AliasSyncWorker
     }
 
     /// <summary>
-    /// Announces the aliases added to the store and withdraws the removed ones
+    /// Marks the store as changed; the monitor thread tells the server on its next round
     /// </summary>
     private static void aliases_ListChanged(object sender, ListChangedEventArgs e)
     {
         lock (_locker)
-        {
-            if (running)
-                AnnounceAliases();
-        }
+            _aliasesChanged = true;
     }
 
     /// <summary>
-    /// Pings the OPC server and announces the aliases again after it comes back
+    /// Pings the OPC server each second, announces the aliases again after it comes back and
+    /// passes on the store's changes. No lock is held during a call, so threads that read the
+    /// aliases or write data never wait for the server.
     /// </summary>
     private static void DataMonitorThread()
     {
         while (true)
         {
+            IPCDataSentClient client;
+            bool announce;
             lock (_locker)
             {
-                try
-                {
-                    _ipcClient.Ping();
-                    if (!running)
-                    {
-                        running = true;
-                        _notifyDevices.Clear();
-                        AnnounceAliases();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    if (Utils.IsCriticalException(ex))
-                        throw;
-                    ServerLost();
-                }
+                client = _ipcClient;
+                announce = !running || _aliasesChanged;
+                _aliasesChanged = false;
+            }
+
+            try
+            {
+                client.Ping();
+                if (announce)
+                    AnnounceAliases(client);
+            }
+            catch (Exception ex)
+            {
+                if (Utils.IsCriticalException(ex))
+                    throw;
+                ServerLost(client);
             }
             Thread.Sleep(1000);
         }
@@ -119,36 +122,47 @@ internal static partial class AliasSyncWorker
     /// <summary>
     /// Tells the server about the differences between the store and the aliases announced
     /// </summary>
-    private static void AnnounceAliases()
+    private static void AnnounceAliases(IPCDataSentClient client)
     {
         DeviceAlias[] current = DeviceAliasStore.GetAliases().ToArray();
-        foreach (DeviceAlias alias in _notifyDevices.ToArray())
+        foreach (DeviceAlias alias in GetAliases())
         {
             if (!current.Any(item => item.SerialNumber == alias.SerialNumber && item.Alias == alias.Alias))
             {
-                _ipcClient.DeviceRemoved(alias.Alias);
-                _notifyDevices.Remove(alias);
+                client.DeviceRemoved(alias.Alias);
+                lock (_locker)
+                    _notifyDevices.Remove(alias);
             }
         }
         foreach (DeviceAlias alias in current)
         {
-            if (!_notifyDevices.Any(item => item.SerialNumber == alias.SerialNumber && item.Alias == alias.Alias))
+            if (!GetAliases().Any(item => item.SerialNumber == alias.SerialNumber && item.Alias == alias.Alias))
             {
-                _ipcClient.DeviceAppeared(alias.Alias, alias.ChannelUnits == null ? 0 : alias.ChannelUnits.Count);
-                _notifyDevices.Add(alias.Clone());
+                client.DeviceAppeared(alias.Alias, alias.ChannelUnits == null ? 0 : alias.ChannelUnits.Count);
+                lock (_locker)
+                    _notifyDevices.Add(alias.Clone());
             }
         }
+        lock (_locker)
+            running = client == _ipcClient;
     }
 
     /// <summary>
-    /// Forgets the announced aliases and replaces the client, whose channel is faulted
+    /// Forgets the announced aliases and replaces the client, whose channel is faulted, unless
+    /// another thread has replaced it already
     /// </summary>
-    private static void ServerLost()
+    private static void ServerLost(IPCDataSentClient client)
     {
-        running = false;
-        _notifyDevices.Clear();
-        _ipcClient.Abort();
-        _ipcClient = new IPCDataSentClient();
+        lock (_locker)
+        {
+            if (client != _ipcClient)
+                return;
+
+            running = false;
+            _notifyDevices.Clear();
+            _ipcClient.Abort();
+            _ipcClient = new IPCDataSentClient();
+        }
     }
 
     /// <summary>
@@ -165,22 +179,24 @@ internal static partial class AliasSyncWorker
     /// </summary>
     internal static bool WriteData(string alias, double?[] values, OPCQuality quality, DateTime time)
     {
+        IPCDataSentClient client;
         lock (_locker)
         {
             if (!running)
                 return false;
+            client = _ipcClient;
+        }
 
-            try
-            {
-                return _ipcClient.Send(alias, values, quality, time);
-            }
-            catch (Exception ex)
-            {
-                if (Utils.IsCriticalException(ex))
-                    throw;
-                ServerLost();
-                return false;
-            }
+        try
+        {
+            return client.Send(alias, values, quality, time);
+        }
+        catch (Exception ex)
+        {
+            if (Utils.IsCriticalException(ex))
+                throw;
+            ServerLost(client);
+            return false;
         }
     }
 
