@@ -97,7 +97,6 @@ public sealed partial class CompactInputForm
         Controls.Add(thirdLabel);
         Controls.Add(thirdTextBox);
         Controls.Add(buttonPanel);
-        ControlBox = false;
         FormBorderStyle = FormBorderStyle.FixedDialog;
         ShowInTaskbar = false;
         StartPosition = FormStartPosition.CenterParent;
