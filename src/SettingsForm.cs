@@ -184,7 +184,6 @@ public sealed class SettingsForm : Form
         // btnOk
         // 
         this.btnOk.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        this.btnOk.DialogResult = DialogResult.OK;
         this.btnOk.Location = new Point(440, 3);
         this.btnOk.Name = ResourceStrings.LookupString(843914979);
         this.btnOk.Size = new Size(75, 25);
@@ -196,7 +195,6 @@ public sealed class SettingsForm : Form
         // btnCancel
         // 
         this.btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        this.btnCancel.DialogResult = DialogResult.Cancel;
         this.btnCancel.Location = new Point(515, 3);
         this.btnCancel.Name = ResourceStrings.LookupString(843915004);
         this.btnCancel.Size = new Size(75, 25);
@@ -803,6 +801,7 @@ public sealed class SettingsForm : Form
     private void btnCancel_Click(object sender, EventArgs e)
     {
         this.OptionsForm_ValidateBrowse();
+        this.DialogResult = DialogResult.Cancel;
     }
 
     /// <summary>
@@ -818,6 +817,9 @@ public sealed class SettingsForm : Form
         {
             System.Windows.Forms.MessageBox.Show("Options cannot be saved, AutoSave will be disabled.", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
         }
+        // Set here, not on the button: Mono closes a dialog for its button's result before the
+        // click runs, so the window would close although the checks above keep it open.
+        this.DialogResult = DialogResult.OK;
     }
 
     /// <summary>
