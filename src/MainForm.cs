@@ -193,10 +193,14 @@ public sealed partial class MainForm : Form
             Debugger.Break();
         }
 
-        // With no admin password set, admin mode starts enabled.
+        // With no admin password set, admin mode starts enabled; otherwise its tools start hidden.
         if (!this.mIsDeveloper && CalvaRa.Properties.Settings.Default.AdminPassword == string.Empty)
         {
             this.adminModeMenuItem.Checked = this.mIsAdmin = true;
+            this.UpdateAdminMode();
+        }
+        else
+        {
             this.UpdateAdminMode();
         }
 
