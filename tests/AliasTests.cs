@@ -35,7 +35,13 @@ public class AliasTests
             TestSupport.PumpUntil(() => server.Has("DeviceAppeared", "FreezerTag", call => call.Channels == 1) && server.Has("DeviceAppeared", "LabTag", call => call.Channels == 2));
 
             main.Select("100102");
-            TestSupport.Answering(() => TestSupport.Call(main.Form, "Start_Click", null, EventArgs.Empty), TestSupport.Click("OkBtn"));
+            TestSupport.Answering(() => TestSupport.Call(main.Form, "Start_Click", null, EventArgs.Empty),
+                dialog =>
+                {
+                    ComboBox rates = TestSupport.Get<ComboBox>(dialog, "cmbReadingRate");
+                    rates.SelectedItem = rates.Items.Cast<VelleNix.Device.ReadingRateInfo>().First(rate => rate.Seconds == 1);
+                    TestSupport.Get<Button>(dialog, "OkBtn").PerformClick();
+                });
             // 21.5 +- 2 degrees Celsius in Fahrenheit; the humidity channel in its own unit.
             TestSupport.PumpUntil(() => server.Has("Send", "LabTag", call => call.Quality == OPCQuality.Good));
             OpcCall reading = server.Calls("Send", "LabTag").First();
