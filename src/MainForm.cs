@@ -2103,6 +2103,14 @@ public sealed partial class MainForm : Form
 
     private void Manager_StationPacket(object sender, EventArgs e)
     {
+        // Under Mono a message box run on the packet thread beside the UI thread's message loop
+        // crashes the X connection, so the packet is handled on the UI thread.
+        if (this.InvokeRequired)
+        {
+            this.BeginInvoke(new MethodInvoker(() => this.Manager_StationPacket(sender, e)));
+            return;
+        }
+
         RxPacket packet = sender as RxPacket;
         switch (packet.Payload[0])
         {

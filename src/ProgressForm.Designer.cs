@@ -159,11 +159,13 @@ public partial class ProgressForm : Form
     /// <param name="max"></param>
     public static void ShowProgress(string filePath, int max)
     {
-        SetRunning(true);
         string boxtext = filePath;
         int progressMaximum = max;
 
         SetCurrentForm(new ProgressForm(boxtext, progressMaximum));
+        // Running is reported once the window is shown: a worker that waits for it may then
+        // set the progress, which is lost while the window has no handle yet.
+        GetCurrentForm().Shown += delegate { SetRunning(true); };
 
         GetCurrentForm().ShowDialog();
         GetCurrentForm().Dispose();
