@@ -59,7 +59,7 @@ namespace VelleNix.Communications
             string path = Environment.GetEnvironmentVariable("STATION_FILE");
             if (string.IsNullOrEmpty(path))
             {
-                DebugOut.WriteLine("Comm", "STATION_FILE is not set: no station found.");
+                DebugOut.WriteLine(DebugOut.Station, "STATION_FILE is not set: no station found.");
                 return;
             }
 
@@ -73,7 +73,7 @@ namespace VelleNix.Communications
                 if (Utils.IsCriticalException(ex))
                     throw;
                 Console.Error.WriteLine("Station file " + path + " not used: " + ex.Message);
-                DebugOut.WriteLine("Comm", "Station file " + path + " not used: " + ex.Message);
+                DebugOut.WriteLine(DebugOut.Station, "Station file " + path + " not used: " + ex.Message);
                 return;
             }
 
@@ -86,7 +86,7 @@ namespace VelleNix.Communications
             }
 
             MiWiManager manager = new MiWiManager(station);
-            DebugOut.WriteLine("Comm", "Station found on " + manager.Stream.Name);
+            DebugOut.WriteLine(DebugOut.Station, "Station found on " + manager.Stream.Name);
             DeviceProviderChangedDelegate handler = InterfaceAttached;
             if (handler != null)
                 Utils.SafeRaise("InterfaceAttached", () => handler(manager));
@@ -126,7 +126,7 @@ namespace VelleNix.Communications
         public void Open()
         {
             open = true;
-            DebugOut.WriteLine("Comm", "Opened " + name);
+            DebugOut.WriteLine(DebugOut.Station, "Opened " + name);
         }
     }
 
@@ -157,7 +157,7 @@ namespace VelleNix.Communications
             set
             {
                 enabled = value;
-                DebugOut.WriteLine("Comm", stream.Name + (value ? " enabled" : " disabled"));
+                DebugOut.WriteLine(DebugOut.Station, stream.Name + (value ? " enabled" : " disabled"));
             }
         }
     }
@@ -245,7 +245,7 @@ namespace VelleNix.Communications
             set
             {
                 debugText = value ?? string.Empty;
-                DebugOut.WriteLine("MiWi", "Debug text set to '" + debugText + "'");
+                DebugOut.WriteLine(DebugOut.Network, "Debug text set to '" + debugText + "'");
             }
         }
 
@@ -272,7 +272,7 @@ namespace VelleNix.Communications
         {
             if (!Enabled)
             {
-                DebugOut.WriteLine("MiWi", Stream.Name + " is disabled; no announce sent");
+                DebugOut.WriteLine(DebugOut.Network, Stream.Name + " is disabled; no announce sent");
                 return;
             }
             Transmit("announce request", null, null);
@@ -328,7 +328,7 @@ namespace VelleNix.Communications
         public void ResetRFC101A()
         {
             ResetRoutes();
-            DebugOut.WriteLine("MiWi", "Radio of " + Stream.Name + " reset");
+            DebugOut.WriteLine(DebugOut.Network, "Radio of " + Stream.Name + " reset");
         }
 
         public void ResetRoutes()
@@ -336,7 +336,7 @@ namespace VelleNix.Communications
             foreach (RFC1000Beacon beacon in station.Beacons)
                 lock (beacon.RREPs)
                     beacon.RREPs.Clear();
-            DebugOut.WriteLine("MiWi", "Routes cleared");
+            DebugOut.WriteLine(DebugOut.Network, "Routes cleared");
         }
 
         public void SendMessageByShortAddress(MiWiAddressStruct address, IList<byte> data)
@@ -428,7 +428,7 @@ namespace VelleNix.Communications
                 line += ": " + string.Join(" ", data.Select(b => b.ToString("X2", CultureInfo.InvariantCulture)));
             if (address.HasValue && RouteTo(address.Value) == null && !devices.Any(device => device.MyAddress == address.Value))
                 line += " (no such node; not acknowledged)";
-            DebugOut.WriteLine("MiWi", line);
+            DebugOut.WriteLine(DebugOut.Network, line);
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace VelleNix.Communications
                 lock (sync)
                     targets = receivers.Where(direction => direction.Command == packet.Command).ToList();
 
-                DebugOut.WriteLine("MiWi", "RX " + packet.Command + " from " + packet.Address.ToShortString() + " to " + targets.Count + " receiver(s)");
+                DebugOut.WriteLine(DebugOut.Network, "RX " + packet.Command + " from " + packet.Address.ToShortString() + " to " + targets.Count + " receiver(s)");
                 foreach (PacketDirection direction in targets)
                     Utils.SafeRaise("Packet " + packet.Command, () => direction.Handler(packet, EventArgs.Empty));
             }

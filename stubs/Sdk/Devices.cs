@@ -719,7 +719,7 @@ namespace VelleNix
                 {
                     Interlocked.Decrement(ref busy);
                 }
-                DebugOut.WriteLine("MiWi", name + " done for " + SerialNumber);
+                DebugOut.WriteLine(DebugOut.Network, name + " done for " + SerialNumber);
                 if (raise != null)
                     raise();
             });

@@ -274,11 +274,11 @@ namespace VelleNix.Communications.MiWi
                 {
                     if (Utils.IsCriticalException(ex))
                         throw;
-                    DebugOut.WriteLine("MiWi", name + " failed: " + ex.Message);
+                    DebugOut.WriteLine(DebugOut.Network, name + " failed: " + ex.Message);
                 }
                 if (finish != null)
                     finish(succeeded);
-                DebugOut.WriteLine("MiWi", name + (succeeded ? " succeeded" : " failed"));
+                DebugOut.WriteLine(DebugOut.Network, name + (succeeded ? " succeeded" : " failed"));
                 if (completed != null)
                     Utils.SafeRaise(name, () => completed(tool, EventArgs.Empty));
             });
@@ -759,7 +759,7 @@ namespace VelleNix.Communications.MiWi
                 int blocks = Math.Max(1, (size.Value + BlockSize - 1) / BlockSize);
                 for (int i = 0; i < blocks; i++)
                     MiWiManager.Travel(route.Count);
-                DebugOut.WriteLine("MiWi", "Sent " + size.Value + " image bytes in " + blocks + " blocks to " + beacon.Address.ToShortString());
+                DebugOut.WriteLine(DebugOut.Network, "Sent " + size.Value + " image bytes in " + blocks + " blocks to " + beacon.Address.ToShortString());
                 return true;
             }, ok => succeeded = ok);
         }
