@@ -7,8 +7,8 @@ using VelleNix.Communications;
 
 /// <summary>
 /// The harness's main window for the status, tools and dialogs tests: it selects rows as a mouse
-/// would, and on closing takes the window off the SDK's static events, so that the next window
-/// hears of its station
+/// would, and takes closed windows off the SDK's static events, so that a new window hears of its
+/// station (a closed one that throws first keeps the others from hearing)
 /// </summary>
 internal sealed class StationWindow : IDisposable
 {
@@ -16,6 +16,7 @@ internal sealed class StationWindow : IDisposable
 
     internal StationWindow(bool withStation = true, bool withPackets = false)
     {
+        DropClosedWindows();
         Main = new MainFormHarness(withStation, withPackets);
     }
 
@@ -49,15 +50,22 @@ internal sealed class StationWindow : IDisposable
     {
         // Mono keeps a selected row in the grid's selection after the row is gone: closing with
         // a selection throws.
-        Select();
+        if (!Form.IsDisposed)
+            Select();
         Main.Dispose();
-        CommManager.InterfaceAttached -= Handler<DeviceProviderChangedDelegate>("CommManager_InterfaceAttached");
-        CommManager.ExceptionThrown -= Handler<IDeviceProviderExceptionEventHandler>("CommManager_ExceptionThrown");
-        DebugOut.DebugStringOut -= Handler<DebugOut.GenericStringDelegate>("DebugOut_DebugStringOut");
+        DropClosedWindows();
     }
 
-    private T Handler<T>(string method) where T : class
+    private static void DropClosedWindows()
     {
-        return Delegate.CreateDelegate(typeof(T), Form, typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)) as T;
+        foreach (FieldInfo field in new[] { typeof(CommManager).GetField("InterfaceAttached", BindingFlags.Static | BindingFlags.NonPublic),
+            typeof(CommManager).GetField("ExceptionThrown", BindingFlags.Static | BindingFlags.NonPublic), typeof(DebugOut).GetField("DebugStringOut", BindingFlags.Static | BindingFlags.NonPublic) })
+        {
+            Delegate handlers = (Delegate)field.GetValue(null);
+            foreach (Delegate handler in handlers == null ? new Delegate[0] : handlers.GetInvocationList())
+                if (handler.Target is Form && ((Form)handler.Target).IsDisposed)
+                    handlers = Delegate.Remove(handlers, handler);
+            field.SetValue(null, handlers);
+        }
     }
 }
