@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using CalvaRa.Properties;
 using VelleNix;
 using Xunit;
@@ -82,7 +83,17 @@ public class StatusTests
     {
         using (StatusWindow status = new StatusWindow())
         using (StationWindow main = new StationWindow())
+        using (Timer watchdog = new Timer { Interval = 10000 })
         {
+            // A progress window left open would hold the test in its modal loop: the watchdog
+            // closes it, and the test fails.
+            bool stuck = false;
+            watchdog.Tick += (sender, e) =>
+            {
+                stuck = true;
+                ProgressForm.FinishProgress();
+            };
+            watchdog.Start();
             Settings.Default.ASSaveDataset = Settings.Default.ASClearDataset = true;
             Settings.Default.AutosaveFormatDir = "%SERIAL%";
             Settings.Default.AutosaveFormatFile = "%ID% %DATE%";
@@ -91,6 +102,7 @@ public class StatusTests
             TestSupport.Answering(() => main.Click("Start_Click"), TestSupport.Click("OkBtn"));
             // The worker sends nothing before the progress window runs, and the last step closes it.
             TestSupport.PumpUntil(() => status.Lines.Length == 2 && !ProgressForm.IsRunning() && !ProgressForm.IsActive());
+            Assert.False(stuck);
             Assert.Equal(new[] { SaveLine("100102", main.Main.Folder), Line(WindowMessenger.MessageKind.ClearDataset, new byte[] { 6 }.Concat(Ascii("100102"))) }, status.Lines);
 
             TestSupport.PumpUntil(() => logger.OnlineStatus == enumDeviceOnlineStatus.LoggingStarted && !logger.IsBusy);
@@ -98,6 +110,7 @@ public class StatusTests
             main.Click("StopSelected_Click");
             // Stopping saves and never clears.
             TestSupport.PumpUntil(() => status.Lines.Length == 3 && !ProgressForm.IsRunning() && !ProgressForm.IsActive());
+            Assert.False(stuck);
             Assert.Equal(SaveLine("100102", main.Main.Folder), status.Lines[2]);
         }
     }
