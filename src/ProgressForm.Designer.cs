@@ -163,11 +163,12 @@ public partial class ProgressForm : Form
         int progressMaximum = max;
 
         SetCurrentForm(new ProgressForm(boxtext, progressMaximum));
-        // Running is reported once the window is shown: a worker that waits for it may then
+        // Running is reported while the window is shown: a worker that waits for it may then
         // set the progress, which is lost while the window has no handle yet.
         GetCurrentForm().Shown += delegate { SetRunning(true); };
 
         GetCurrentForm().ShowDialog();
+        SetRunning(false);
         GetCurrentForm().Dispose();
         SetCurrentForm(null);
     }

@@ -46,7 +46,8 @@ public class AliasTests
             TestSupport.PumpUntil(() => server.Has("Send", "LabTag", call => call.Quality == OPCQuality.Good));
             OpcCall reading = server.Calls("Send", "LabTag").First();
             Assert.InRange(reading.Values[0].Value, 66.0, 75.0);
-            Assert.InRange(reading.Values[1].Value, 36.0, 54.0);
+            // 45 +- 8 %RH plus the channel's calibration offset of 1.5.
+            Assert.InRange(reading.Values[1].Value, 38.0, 55.0);
 
             main.Select("100102");
             TestSupport.Call(main.Form, "StopSelected_Click", null, EventArgs.Empty);

@@ -93,10 +93,15 @@ internal sealed class MainFormHarness : IDisposable
         CommManager.InterfaceAttached -= Handler<DeviceProviderChangedDelegate>("CommManager_InterfaceAttached");
         CommManager.ExceptionThrown -= Handler<IDeviceProviderExceptionEventHandler>("CommManager_ExceptionThrown");
         Environment.SetEnvironmentVariable("STATION_FILE", null);
+        MiWiManager[] managers = TestSupport.Get<System.ComponentModel.BindingList<MiWiManager>>(Form, "ManagerList").ToArray();
         Logger.SetShuttingDown(true);
         Form.Close();
         Form.Dispose();
         Logger.SetShuttingDown(false);
+        // The station is switched off: its loggers would go on sending readings to the closed
+        // window's handlers, and through them to the next test's OPC server.
+        foreach (MiWiManager manager in managers)
+            manager.KillAll();
     }
 
     private T Handler<T>(string method) where T : class

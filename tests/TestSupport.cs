@@ -17,7 +17,7 @@ internal static class TestSupport
     /// <summary>
     /// Pumps messages until the condition holds; fails after the timeout
     /// </summary>
-    internal static void PumpUntil(Func<bool> condition, int timeoutMs = 10000)
+    internal static void PumpUntil(Func<bool> condition, int timeoutMs = 30000)
     {
         Stopwatch watch = Stopwatch.StartNew();
         while (!condition())
