@@ -11,7 +11,7 @@ public class DialogTests
     [Fact]
     public void AboutShowsTheStationAndChecksFiles()
     {
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             string[] shown = null;
             bool viewer = false;
@@ -33,7 +33,7 @@ public class DialogTests
         }
 
         // Without a station the station's panel is hidden.
-        using (StationWindow main = new StationWindow(withStation: false))
+        using (MainFormHarness main = new MainFormHarness(withStation: false))
             TestSupport.Answering(() => main.Click("About_Click"), about =>
             {
                 Assert.False(TestSupport.Get<Panel>(about, "gbMiWi").Visible);

@@ -84,6 +84,14 @@ internal sealed class MainFormHarness : IDisposable
         leftMouseDown.SetValue(Grid, false);
     }
 
+    /// <summary>
+    /// Calls a handler of the main window as its menu item or button does
+    /// </summary>
+    internal object Click(string handler)
+    {
+        return TestSupport.Call(Form, handler, null, EventArgs.Empty);
+    }
+
     public void Dispose()
     {
         // Logger commands still running on the stand-in's threads end while this window listens.
@@ -92,6 +100,7 @@ internal sealed class MainFormHarness : IDisposable
         // window from hearing of its station and its unsupported loggers.
         CommManager.InterfaceAttached -= Handler<DeviceProviderChangedDelegate>("CommManager_InterfaceAttached");
         CommManager.ExceptionThrown -= Handler<IDeviceProviderExceptionEventHandler>("CommManager_ExceptionThrown");
+        DebugOut.DebugStringOut -= Handler<DebugOut.GenericStringDelegate>("DebugOut_DebugStringOut");
         Environment.SetEnvironmentVariable("STATION_FILE", null);
         MiWiManager[] managers = TestSupport.Get<System.ComponentModel.BindingList<MiWiManager>>(Form, "ManagerList").ToArray();
         Logger.SetShuttingDown(true);

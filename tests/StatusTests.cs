@@ -62,17 +62,17 @@ public class StatusTests
     public void FileSaveDatasetSendsTheAutosavePath()
     {
         using (StatusWindow status = new StatusWindow())
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             Settings.Default.ASSaveDataset = true;
             TestSupport.Answering(() => main.Click("Settings_Click"), TestSupport.Click("btnCancel"));
             ToolStripMenuItem item = TestSupport.Get<ToolStripMenuItem>(main.Form, "DumpStreamAS");
             Assert.True(item.Enabled);
             item.PerformClick();
-            Assert.Equal(new[] { SaveLine(string.Empty, main.Main.Folder) }, status.Lines);
+            Assert.Equal(new[] { SaveLine(string.Empty, main.Folder) }, status.Lines);
 
             // A missing autosave folder is told and nothing is sent.
-            Settings.Default.AutosaveDir = Path.Combine(main.Main.Folder, "missing");
+            Settings.Default.AutosaveDir = Path.Combine(main.Folder, "missing");
             TestSupport.Answering(() => item.PerformClick(), TestSupport.Reply(DialogResult.OK));
             Assert.Single(status.Lines);
         }
@@ -82,7 +82,7 @@ public class StatusTests
     public void StartAndStopSaveAndClearTheDatasetsWithTheProgressWindow()
     {
         using (StatusWindow status = new StatusWindow())
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         using (Timer watchdog = new Timer { Interval = 10000 })
         {
             // A progress window left open would hold the test in its modal loop: the watchdog
@@ -97,13 +97,13 @@ public class StatusTests
             Settings.Default.ASSaveDataset = Settings.Default.ASClearDataset = true;
             Settings.Default.AutosaveFormatDir = "%SERIAL%";
             Settings.Default.AutosaveFormatFile = "%ID% %DATE%";
-            MiWiDevice logger = main.Main.Device("100102");
+            MiWiDevice logger = main.Device("100102");
             main.Select("100102");
             TestSupport.Answering(() => main.Click("Start_Click"), TestSupport.Click("OkBtn"));
             // The worker sends nothing before the progress window runs, and the last step closes it.
             TestSupport.PumpUntil(() => status.Lines.Length == 2 && !ProgressForm.IsRunning() && !ProgressForm.IsActive());
             Assert.False(stuck);
-            Assert.Equal(new[] { SaveLine("100102", main.Main.Folder), Line(WindowMessenger.MessageKind.ClearDataset, new byte[] { 6 }.Concat(Ascii("100102"))) }, status.Lines);
+            Assert.Equal(new[] { SaveLine("100102", main.Folder), Line(WindowMessenger.MessageKind.ClearDataset, new byte[] { 6 }.Concat(Ascii("100102"))) }, status.Lines);
 
             TestSupport.PumpUntil(() => logger.OnlineStatus == enumDeviceOnlineStatus.LoggingStarted && !logger.IsBusy);
             main.Select("100102");
@@ -111,7 +111,7 @@ public class StatusTests
             // Stopping saves and never clears.
             TestSupport.PumpUntil(() => status.Lines.Length == 3 && !ProgressForm.IsRunning() && !ProgressForm.IsActive());
             Assert.False(stuck);
-            Assert.Equal(SaveLine("100102", main.Main.Folder), status.Lines[2]);
+            Assert.Equal(SaveLine("100102", main.Folder), status.Lines[2]);
         }
     }
 
@@ -119,7 +119,7 @@ public class StatusTests
     public void StreamedReadingsGoOutFramedInSpacedBatches()
     {
         using (StatusWindow status = new StatusWindow())
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             ToolStripMenuItem stream = TestSupport.Get<ToolStripMenuItem>(main.Form, "GraphWhileOffline");
             stream.PerformClick();
@@ -152,7 +152,7 @@ public class StatusTests
     [Fact]
     public void WithoutTheStatusWindowNothingIsSentAndStartAndStopWork()
     {
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             WindowMessenger messenger = WindowMessenger.GetInstance();
             Assert.False(messenger.IsConnected());
@@ -163,7 +163,7 @@ public class StatusTests
 
             // With autosave on, starting and stopping neither open the progress window nor fail.
             Settings.Default.ASSaveDataset = Settings.Default.ASClearDataset = true;
-            MiWiDevice logger = main.Main.Device("100102");
+            MiWiDevice logger = main.Device("100102");
             main.Select("100102");
             TestSupport.Answering(() => main.Click("Start_Click"), TestSupport.Click("OkBtn"));
             TestSupport.PumpUntil(() => logger.OnlineStatus == enumDeviceOnlineStatus.LoggingStarted && !logger.IsBusy);

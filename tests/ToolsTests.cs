@@ -96,7 +96,7 @@ public class ToolsTests
         }
     }
 
-    private static BindingList<MiWiManager> Managers(StationWindow main)
+    private static BindingList<MiWiManager> Managers(MainFormHarness main)
     {
         return TestSupport.Get<BindingList<MiWiManager>>(main.Form, "ManagerList");
     }
@@ -112,7 +112,7 @@ public class ToolsTests
     public void NetworkDiagnosticsToolsReportTheirResults()
     {
         using (DebugLines debug = new DebugLines())
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             main.Click("NetworkDiagnostics_Click");
             NetworkDiagnosticsForm form = Application.OpenForms.OfType<NetworkDiagnosticsForm>().Last();
@@ -158,10 +158,10 @@ public class ToolsTests
                 TestSupport.Get<TextBox>(dialog, "inputTextBox").Text = "hello";
                 dialog.AcceptButton.PerformClick();
             }));
-            string file = Path.Combine(main.Main.Folder, "notes.txt");
+            string file = Path.Combine(main.Folder, "notes.txt");
             File.WriteAllBytes(file, new byte[100]);
             Reports("Sent packet 2 of 2 of notes.txt to 0x0100", () => TestSupport.Answering(() => item("dataCollectionTypeToolStripMenuItem"), ChooseFile(file)));
-            Reports("Bootloader success!", () => TestSupport.Answering(() => item("bootloadToolStripMenuItem"), ChooseFile(HexFile(main.Main.Folder))));
+            Reports("Bootloader success!", () => TestSupport.Answering(() => item("bootloadToolStripMenuItem"), ChooseFile(HexFile(main.Folder))));
             Reports("Routes cleared", () => button("btnClearRoutes"));
             Assert.Empty(Managers(main)[0].NetworkBeacons[0].RREPs);
             Reports("Discovered Routes", () => button("btnTreeScan2"));
@@ -175,9 +175,9 @@ public class ToolsTests
     [Fact]
     public void StationPacketsAreAnsweredShownAndReceived()
     {
-        using (StationWindow main = new StationWindow(withPackets: true))
+        using (MainFormHarness main = new MainFormHarness(withPackets: true))
         {
-            string saved = Path.Combine(main.Main.Folder, "received.log");
+            string saved = Path.Combine(main.Folder, "received.log");
             string offer = null, message = null, caption = null;
             Handling(() => { }, () => File.Exists(saved) && message != null, dialog =>
             {
@@ -216,7 +216,7 @@ public class ToolsTests
     {
         string log = Logger.GetFilePath();
         File.Delete(log);
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             main.Click("OnClick_DebugMenuItem");
             DebugLogForm window = Application.OpenForms.OfType<DebugLogForm>().Last();
@@ -252,7 +252,7 @@ public class ToolsTests
     [Fact]
     public void FirmwareIsFlashedWithProgressAndItsFileDialogStopsAtTheHiddenFilter()
     {
-        using (StationWindow main = new StationWindow())
+        using (MainFormHarness main = new MainFormHarness())
         {
             // Update firmware asks first; then its file dialog refuses the hidden Filter text.
             Assert.Throws<ArgumentException>(() => TestSupport.Answering(() => main.Click("UpdateFirmware_Click"), TestSupport.Reply(DialogResult.OK)));
@@ -261,14 +261,14 @@ public class ToolsTests
             // image's records, so the window closes, and the model is reported.
             MiWiManager manager = Managers(main)[0];
             string report = null;
-            Handling(() => TestSupport.Call(main.Form, "FlashFirmware", manager, new BootloaderRFC1000(manager.Stream), HexFile(main.Main.Folder)), () => report != null, box =>
+            Handling(() => TestSupport.Call(main.Form, "FlashFirmware", manager, new BootloaderRFC1000(manager.Stream), HexFile(main.Folder)), () => report != null, box =>
             {
                 report = MessageText(box);
                 box.DialogResult = DialogResult.OK;
             });
             Assert.Equal("843917249" + "1.2" + "843921176", report);
             // The station comes back.
-            TestSupport.PumpUntil(() => Managers(main).Count == 1 && main.Main.Grid.Enabled);
+            TestSupport.PumpUntil(() => Managers(main).Count == 1 && main.Grid.Enabled);
         }
     }
 }
