@@ -925,26 +925,6 @@ namespace VelleNix
             get { return device; }
         }
 
-        public string ChannelName
-        {
-            get { return channelName; }
-        }
-
-        public double Value
-        {
-            get { return value; }
-        }
-
-        public double Limit
-        {
-            get { return limit; }
-        }
-
-        public DateTime Time
-        {
-            get { return time; }
-        }
-
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss} {1}: {2} {3} {4} is above the alarm limit {5} {4}",
