@@ -53,12 +53,16 @@ public class ToolsTests
     }
 
     /// <summary>
-    /// An answer for a file dialog: types the path and accepts
+    /// An answer for a file dialog: opens the file's folder, types the path and accepts
     /// </summary>
     internal static Action<Form> ChooseFile(string path)
     {
         return dialog =>
         {
+            // Mono's dialog opens in the last folder it saved in the user's settings, or on the
+            // desktop when that folder is gone, and takes no file while the folder it shows is missing.
+            Control view = Controls(dialog).First(control => control.GetType().Name == "MWFFileView");
+            view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(view, new object[] { null, Path.GetDirectoryName(path) });
             Controls(dialog).OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
             ((Button)dialog.AcceptButton).PerformClick();
         };
