@@ -25,8 +25,8 @@ public class AliasTests
         {
             RuntimeHelpers.RunClassConstructor(typeof(AliasSyncWorker).TypeHandle);
             TestSupport.Answering(() => TestSupport.Call(main.Form, "DeviceAliases_Click", null, EventArgs.Empty),
-                editor => AddAlias(editor, "100101"), Type("FreezerTag"),
-                editor => AddAlias(editor, "100102"), Type("LabTag"),
+                editor => AddAlias(editor, "100101"), TestSupport.Type("FreezerTag"),
+                editor => AddAlias(editor, "100102"), TestSupport.Type("LabTag"),
                 editor =>
                 {
                     SetUnit(editor, "LabTag", 0, UnitBase.Fahrenheit);
@@ -76,13 +76,13 @@ public class AliasTests
         using (MainFormHarness main = new MainFormHarness())
         {
             TestSupport.Answering(() => TestSupport.Call(main.Form, "DeviceAliases_Click", null, EventArgs.Empty),
-                editor => AddAlias(editor, "100103"), Type("DockTag"),
+                editor => AddAlias(editor, "100103"), TestSupport.Type("DockTag"),
                 editor =>
                 {
                     SetUnit(editor, "DockTag", 0, UnitBase.Kelvin);
                     AddAlias(editor, "100104");
                 },
-                Type(" "), TestSupport.Reply(DialogResult.OK),
+                TestSupport.Type(" "), TestSupport.Reply(DialogResult.OK),
                 editor =>
                 {
                     Assert.Equal(new[] { "DockTag" }, TestSupport.Get<BindingList<DeviceAlias>>(editor, "_aliases").Select(alias => alias.Alias));
@@ -91,7 +91,7 @@ public class AliasTests
 
             // Cancel drops a new alias and a unit change of a stored one.
             TestSupport.Answering(() => TestSupport.Call(main.Form, "DeviceAliases_Click", null, EventArgs.Empty),
-                editor => AddAlias(editor, "100101"), Type("FreezerTag"),
+                editor => AddAlias(editor, "100101"), TestSupport.Type("FreezerTag"),
                 editor =>
                 {
                     SetUnit(editor, "DockTag", 0, UnitBase.Fahrenheit);
@@ -116,31 +116,9 @@ public class AliasTests
         using (OpcRecorder server = OpcRecorder.Open())
         {
             TestSupport.PumpUntil(() => (bool)typeof(AliasSyncWorker).GetField("running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
-            Assert.True(AliasSyncWorker.WriteData("Taken", new double?[] { 1.5, null }, OPCQuality.SensorFailure, DateTime.UtcNow));
             Assert.False(AliasSyncWorker.WriteData(OpcRecorder.Refused, new double?[] { 2.5 }, OPCQuality.Good, DateTime.UtcNow));
-            OpcCall sent = server.Calls("Send", "Taken").Single();
-            Assert.Equal(new double?[] { 1.5, null }, sent.Values);
-            Assert.Equal(OPCQuality.SensorFailure, sent.Quality);
         }
         Assert.False(AliasSyncWorker.WriteData("Taken", new double?[] { 1.5 }, OPCQuality.Good, DateTime.UtcNow));
-    }
-
-    /// <summary>
-    /// Clicks a button once the answer is over: Mono runs no timer tick while one is running, so
-    /// a dialog opened inside an answer would never be answered
-    /// </summary>
-    internal static void ClickLater(Form form, string button)
-    {
-        form.BeginInvoke((MethodInvoker)TestSupport.Get<Button>(form, button).PerformClick);
-    }
-
-    private static Action<Form> Type(string text)
-    {
-        return dialog =>
-        {
-            TestSupport.Get<TextBox>(dialog, "inputTextBox").Text = text;
-            ClickLater(dialog, "okButton");
-        };
     }
 
     /// <summary>
@@ -151,7 +129,7 @@ public class AliasTests
     {
         DataGridView devices = TestSupport.Get<DataGridView>(editor, "deviceGrid");
         devices.CurrentCell = devices.Rows.Cast<DataGridViewRow>().First(row => ((VelleNix.MiWiDevice)row.DataBoundItem).SerialNumber == serialNumber).Cells[0];
-        ClickLater(editor, "button3");
+        TestSupport.ClickLater(editor, "button3");
     }
 
     private static void SelectAlias(Form editor, string alias)

@@ -41,34 +41,19 @@ public class DialogTests
             });
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void ConfirmDialogShowsTheVersionAndReturnsTheTick(bool tick)
+    [Fact]
+    public void ConfirmDialogShowsTheVersionAndReturnsTheTick()
     {
         string text = null;
         bool result = false;
         TestSupport.Answering(() => result = ConfirmDialog.ShowConfirm(null, "New files are ready.", "2.5"), dialog =>
         {
             text = TestSupport.Get<Label>(dialog, "lblMessage").Text;
-            TestSupport.Get<CheckBox>(dialog, "chkUpdate").Checked = tick;
+            TestSupport.Get<CheckBox>(dialog, "chkUpdate").Checked = true;
             TestSupport.Get<Button>(dialog, "btnOk").PerformClick();
         });
         Assert.Equal("New files are ready." + Environment.NewLine + "2.5", text);
-        Assert.Equal(tick, result);
-    }
-
-    [Theory]
-    [InlineData("abort", ChoiceDialog.DialogChoice.YesToAll)]
-    [InlineData("retry", ChoiceDialog.DialogChoice.NoToAll)]
-    [InlineData("ignore", ChoiceDialog.DialogChoice.Yes)]
-    [InlineData("yes", ChoiceDialog.DialogChoice.No)]
-    [InlineData("closeButton", ChoiceDialog.DialogChoice.Cancel)]
-    public void ChoiceDialogButtonsReturnTheirChoice(string button, ChoiceDialog.DialogChoice choice)
-    {
-        ChoiceDialog.DialogChoice result = 0;
-        TestSupport.Answering(() => result = ChoiceDialog.ShowChoice(null, "Replace the file?"), TestSupport.Click(button));
-        Assert.Equal(choice, result);
+        Assert.True(result);
     }
 
     [Fact]

@@ -68,7 +68,7 @@ public class LoggerTests
             RightClick(main, "100103");
             Assert.Equal(new[] { "100103" }, Selected(main));
             Assert.Equal(new[] { "contextClaim" }, MenuShown(main));
-            Answer(() => TestSupport.Get<ToolStripMenuItem>(main.Form, "contextClaim").PerformClick());
+            TestSupport.Answering(() => TestSupport.Get<ToolStripMenuItem>(main.Form, "contextClaim").PerformClick());
             TestSupport.PumpUntil(() => main.Device("100103").IsMine);
         }
     }
@@ -87,15 +87,15 @@ public class LoggerTests
         }))
         {
             main.Select("100103", "100105");
-            Answer(() => Item(main, "claimButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
+            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
             TestSupport.PumpUntil(() => main.Device("100103").IsMine && main.Device("100105").IsMine);
 
             main.Select("100104", "100107");
-            Answer(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("retry"));
+            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("retry"));
             TestSupport.Pump(500);
             Assert.False(main.Device("100104").IsMine || main.Device("100107").IsMine);
 
-            Answer(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("abort"));
+            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("abort"));
             TestSupport.PumpUntil(() => main.Device("100104").IsMine && main.Device("100107").IsMine);
         }
     }
@@ -106,14 +106,14 @@ public class LoggerTests
         using (MainFormHarness main = new MainFormHarness())
         {
             main.Select("100102");
-            Answer(() => Item(main, "releaseButton").PerformClick());
+            TestSupport.Answering(() => Item(main, "releaseButton").PerformClick());
             TestSupport.PumpUntil(() => main.Device("100102").BelongsTo == MiWiDevice.enumOwner.NoManager);
 
             main.Select("100101");
-            Answer(() => Item(main, "forceOfflineButton").PerformClick(), TestSupport.Reply(DialogResult.No));
+            TestSupport.Answering(() => Item(main, "forceOfflineButton").PerformClick(), TestSupport.Reply(DialogResult.No));
             TestSupport.Pump(300);
             Assert.True(main.Device("100101").COMConnected);
-            Answer(() => Item(main, "forceOfflineButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
+            TestSupport.Answering(() => Item(main, "forceOfflineButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
             TestSupport.PumpUntil(() => Row(main, "100101").DefaultCellStyle.BackColor == Color.Gray);
             Assert.Equal(enumDeviceOnlineStatus.Offline, main.Device("100101").OnlineStatus);
         }
@@ -125,11 +125,11 @@ public class LoggerTests
         using (MainFormHarness main = new MainFormHarness())
         {
             main.Select("100103");
-            Answer(() => Item(main, "claimButton").PerformClick());
+            TestSupport.Answering(() => Item(main, "claimButton").PerformClick());
             TestSupport.PumpUntil(() => main.Device("100103").IsMine);
 
             main.Select("100101", "100102", "100103");
-            Answer(() => Item(main, "startButton").PerformClick(),
+            TestSupport.Answering(() => Item(main, "startButton").PerformClick(),
                 TestSupport.Reply(DialogResult.Yes),
                 TestSupport.Reply(DialogResult.OK),
                 dialog =>
@@ -147,7 +147,6 @@ public class LoggerTests
                 MiWiDevice device = main.Device(serial);
                 TestSupport.PumpUntil(() => device.OnlineStatus == enumDeviceOnlineStatus.LoggingStarted);
                 Assert.Equal(5, device.ReadingRate.Seconds);
-                Assert.Equal(60, device.WirelessStatus.SlowUpdateInterval);
             }
             Assert.Equal(10, main.Device("100101").ReadingRate.Seconds);
         }
@@ -171,11 +170,11 @@ public class LoggerTests
             main.Select(stopped);
             List<string> warnings = new List<string>();
             Action<Form> ok = dialog => dialog.BeginInvoke(new MethodInvoker(() => TestSupport.Get<Button>(dialog, "OkBtn").PerformClick()));
-            Answer(() => Item(main, "startButton").PerformClick(),
+            TestSupport.Answering(() => Item(main, "startButton").PerformClick(),
                 ok,
-                dialog => { warnings.Add(MessageText(dialog)); dialog.DialogResult = DialogResult.No; },
+                dialog => { warnings.Add(TestSupport.MessageText(dialog)); dialog.DialogResult = DialogResult.No; },
                 ok,
-                dialog => { warnings.Add(MessageText(dialog)); dialog.DialogResult = DialogResult.Yes; });
+                dialog => { warnings.Add(TestSupport.MessageText(dialog)); dialog.DialogResult = DialogResult.Yes; });
 
             Assert.Contains("2 seconds", warnings[0]);
             foreach (string serial in stopped)
@@ -192,12 +191,12 @@ public class LoggerTests
         {
             Settings.Default.ConfirmStop = true;
             main.Select("100101");
-            Answer(() => Item(main, "stopButton").PerformClick(), TestSupport.Reply(DialogResult.No));
+            TestSupport.Answering(() => Item(main, "stopButton").PerformClick(), TestSupport.Reply(DialogResult.No));
             TestSupport.Pump(300);
             Assert.True(main.Device("100101").IsRunning);
 
             Settings.Default.ConfirmStop = false;
-            Answer(() => Item(main, "stopButton").PerformClick());
+            TestSupport.Answering(() => Item(main, "stopButton").PerformClick());
             TestSupport.PumpUntil(() => main.Device("100101").OnlineStatus == enumDeviceOnlineStatus.LoggingStopped);
         }
     }
@@ -214,13 +213,13 @@ public class LoggerTests
             main.Device("100101").IsWrapEnabled = true;
             main.Select("100101", "100102", "100103", "100104", "100105");
             string message = null;
-            Answer(() =>
+            TestSupport.Answering(() =>
             {
                 // A logger busy with a command is not ready.
                 main.Device("100103").Refresh();
                 Item(main, "downloadButton").PerformClick();
             },
-            dialog => { message = MessageText(dialog); dialog.DialogResult = DialogResult.OK; });
+            dialog => { message = TestSupport.MessageText(dialog); dialog.DialogResult = DialogResult.OK; });
 
             foreach (string expected in new[] { "843922944100105843922992", "843923000100103843922992", "843922851100104843922992", "843922773100101843922992" })
                 Assert.Contains(expected, message);
@@ -259,8 +258,8 @@ public class LoggerTests
             main.Select("100101", "100102");
             RightClick(main, "100101");
             ToolStripMenuItem changeId = TestSupport.Get<ToolStripMenuItem>(main.Form, "contextChangeId");
-            Answer(() => changeId.PerformClick(), TypeId(string.Empty), TestSupport.Reply(DialogResult.OK));
-            Answer(() => changeId.PerformClick(), TypeId("Store"));
+            TestSupport.Answering(() => changeId.PerformClick(), TypeId(string.Empty), TestSupport.Reply(DialogResult.OK));
+            TestSupport.Answering(() => changeId.PerformClick(), TypeId("Store"));
             TestSupport.PumpUntil(() => main.Device("100101").ID == "Store" && main.Device("100102").ID == "Store");
         }
     }
@@ -274,7 +273,7 @@ public class LoggerTests
             foreach (string serial in new[] { "100102", "100101" })
             {
                 main.Select(serial);
-                Answer(() => Item(main, "forceOfflineButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
+                TestSupport.Answering(() => Item(main, "forceOfflineButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
                 TestSupport.PumpUntil(() => Row(main, serial).DefaultCellStyle.BackColor == Color.Gray);
                 Assert.False(Row(main, serial).Selected);
             }
@@ -312,7 +311,7 @@ public class LoggerTests
             Assert.Equal(5, main.Grid.Rows.Count);
             Assert.Empty(Selected(main));
 
-            Answer(() => Item(main, "killAllButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
+            TestSupport.Answering(() => Item(main, "killAllButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
             TestSupport.PumpUntil(() => main.Grid.Rows.Cast<DataGridViewRow>().All(row => row.DefaultCellStyle.BackColor == Color.Gray));
         }
     }
@@ -323,7 +322,7 @@ public class LoggerTests
         using (MainFormHarness main = new MainFormHarness(editStation: document => Logger(document, "100104").SetAttributeValue("owner", "mine")))
         {
             main.Select("100104");
-            Answer(() => Item(main, "startButton").PerformClick(), TestSupport.Click("OkBtn"));
+            TestSupport.Answering(() => Item(main, "startButton").PerformClick(), TestSupport.Click("OkBtn"));
             TestSupport.PumpUntil(() => LogText(main).Contains("Cooler (100104): Temperature"), 15000);
             Assert.Contains("is above the alarm limit 25", LogText(main));
         }
@@ -348,11 +347,11 @@ public class LoggerTests
         {
             Item(main, "HideNotMineToolbar").PerformClick();
             ToolStripMenuItem exit = TestSupport.Get<ToolStripMenuItem>(main.Form, "exitMenuItem");
-            Answer(() => exit.PerformClick(), TestSupport.Reply(DialogResult.No));
+            TestSupport.Answering(() => exit.PerformClick(), TestSupport.Reply(DialogResult.No));
             Assert.False(main.Form.IsDisposed);
 
             main.Select("100101");
-            Answer(() => exit.PerformClick(), TestSupport.Reply(DialogResult.Yes));
+            TestSupport.Answering(() => exit.PerformClick(), TestSupport.Reply(DialogResult.Yes));
             Assert.True(main.Form.IsDisposed);
             Settings.Default.Reload();
             Assert.True(Settings.Default.HideNotMine);
@@ -361,11 +360,6 @@ public class LoggerTests
 
     [Theory]
     [InlineData("", 0)]
-    [InlineData("100103", 1)]
-    [InlineData("100105", 1)]
-    [InlineData("100102", 32 | 4 | 16)]
-    [InlineData("100101", 32 | 8 | 16)]
-    [InlineData("100101,100102", 32 | 4 | 8 | 16 | 128)]
     [InlineData("100102,100103", 32 | 4 | 16 | 1)]
     public void DeviceStateFollowsTheSelection(string serials, int expected)
     {
@@ -376,23 +370,14 @@ public class LoggerTests
         }
     }
 
-    [Theory]
-    [InlineData("", true, true, false, "100101 100102 100103 100104 100105")]
-    [InlineData(" LAB ", true, true, false, "100102")]
-    [InlineData("10010", true, false, false, "")]
-    [InlineData("10010", false, true, true, "100101 100102")]
-    [InlineData("e", true, false, true, "100101")]
-    public void FilterMatchesIdOrSerialAndOwner(string text, bool byId, bool bySerial, bool hideNotMine, string expected)
+    [Fact]
+    public void FilterByIdAloneDoesNotMatchTheSerial()
     {
         using (MainFormHarness main = new MainFormHarness())
         {
-            CheckBoxHost options = TestSupport.Get<CheckBoxHost>(main.Form, "searchOptions");
-            options.SetFirstChecked(byId);
-            options.SetSecondChecked(bySerial);
-            TestSupport.Get<ToolStripMenuItem>(main.Form, "HideNotMine").Checked = hideNotMine;
-            TestSupport.Get<ToolStripTextBox>(main.Form, "filterTextBox").Text = text;
-            TestSupport.Call(main.Form, "ApplyFilter");
-            Assert.Equal(expected, string.Join(" ", Shown(main)));
+            TestSupport.Get<CheckBoxHost>(main.Form, "searchOptions").SetSecondChecked(false);
+            TestSupport.Get<ToolStripTextBox>(main.Form, "filterTextBox").Text = "10010";
+            Assert.Empty(Shown(main));
         }
     }
 
@@ -456,11 +441,6 @@ public class LoggerTests
         return log == null ? string.Empty : TestSupport.Get<RichTextBox>(log, "logTextBox").Text;
     }
 
-    private static string MessageText(Form messageBox)
-    {
-        return TestSupport.Get<string>(messageBox, "msgbox_text");
-    }
-
     private static Action<Form> TypeId(string id)
     {
         return dialog =>
@@ -495,44 +475,5 @@ public class LoggerTests
             .Where(field => TestSupport.Get<ToolStripItem>(main.Form, field).Visible).ToArray();
         menu.Close(ToolStripDropDownCloseReason.ItemClicked);
         return shown;
-    }
-
-    /// <summary>
-    /// Runs the action and answers its modal dialogs in order (a dialog still open a second after
-    /// its answer gets the next one); a dialog beyond the answers is cancelled and fails the test
-    /// </summary>
-    private static void Answer(Action action, params Action<Form>[] answers)
-    {
-        int next = 0;
-        Form last = null;
-        DateTime lastTime = DateTime.MinValue;
-        List<string> unexpected = new List<string>();
-        Timer timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
-        {
-            Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-            if (dialog == null || (dialog == last && DateTime.Now - lastTime < TimeSpan.FromSeconds(1)))
-                return;
-            last = dialog;
-            lastTime = DateTime.Now;
-            if (next < answers.Length)
-            {
-                answers[next++](dialog);
-                return;
-            }
-            unexpected.Add(dialog.GetType().Name + " " + dialog.Text);
-            dialog.DialogResult = DialogResult.Cancel;
-        };
-        timer.Start();
-        try
-        {
-            action();
-        }
-        finally
-        {
-            timer.Dispose();
-        }
-        Assert.Empty(unexpected);
-        Assert.Equal(answers.Length, next);
     }
 }

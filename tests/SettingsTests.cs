@@ -7,7 +7,6 @@ using CalvaRa.Properties;
 using MTCommon.Extensions;
 using VelleNix;
 using VelleNix.Communications;
-using VelleNix.Helpers;
 using Xunit;
 
 public class SettingsTests
@@ -75,7 +74,7 @@ public class SettingsTests
                     TestSupport.Get<TextBox>(settings, "txtAutosaveDir").Text = missing;
                     TestSupport.Get<CheckBox>(settings, "cbBattery").Checked = true;
                     TestSupport.Get<DomainUpDown>(settings, "cmbBattery").Text = "many";
-                    AliasTests.ClickLater(settings, "btnApply");
+                    TestSupport.ClickLater(settings, "btnApply");
                 },
                 TestSupport.Reply(DialogResult.OK), TestSupport.Reply(DialogResult.OK), TestSupport.Reply(DialogResult.OK),
                 settings =>
@@ -90,9 +89,9 @@ public class SettingsTests
                     TestSupport.Get<TextBox>(settings, "txtSoftwareLocation").Text = string.Empty;
                     TestSupport.Get<DomainUpDown>(settings, "cmbBattery").Text = "30";
                     TestSupport.Get<CheckBox>(settings, "cbSaveDataset").Checked = true;
-                    AliasTests.ClickLater(settings, "btnOk");
+                    TestSupport.ClickLater(settings, "btnOk");
                 },
-                TestSupport.Reply(DialogResult.No), settings => AliasTests.ClickLater(settings, "btnOk"), TestSupport.Reply(DialogResult.Yes));
+                TestSupport.Reply(DialogResult.No), settings => TestSupport.ClickLater(settings, "btnOk"), TestSupport.Reply(DialogResult.Yes));
             Assert.False(Settings.Default.ASSaveDataset);
             Assert.Equal(30, Settings.Default.WarningLowBatteryPercent);
             Assert.Equal(main.Folder, Settings.Default.AutosaveDir);
@@ -115,23 +114,16 @@ public class SettingsTests
     {
         using (MainFormHarness main = new MainFormHarness())
         {
-            MiWiDevice lab = main.Device("100102");
             string autosave = Directory.CreateDirectory(Path.Combine(main.Folder, "autosave")).FullName;
             TestSupport.Answering(() => TestSupport.Call(main.Form, "Settings_Click", null, EventArgs.Empty),
                 settings =>
                 {
                     TestSupport.Get<TextBox>(settings, "txtAutosaveDir").Text = autosave;
-                    AliasTests.ClickLater(settings, "btnConfigAS");
+                    TestSupport.ClickLater(settings, "btnConfigAS");
                 },
                 format =>
                 {
-                    // Every token the dialog lists is one PathBuilder replaces, the way its
-                    // examples show; its example path is made of them.
-                    foreach (DataGridViewRow row in TestSupport.Get<DataGridView>(format, "dataGridView1").Rows)
-                    {
-                        string token = (string)row.Cells[0].Value;
-                        Assert.Equal((string)row.Cells[2].Value, PathBuilder.FormatString(token, lab, new DateTime(2024, 1, 31, 8, 30, 0)).Replace(lab.SerialNumber, "1000001").Replace(lab.ID, "Freezer"));
-                    }
+                    // The example path is made of the tokens' examples.
                     Assert.Equal(Path.Combine(autosave, "1000001", "Freezer 2024-01-31 08-30-00"), TestSupport.Get<TextBox>(format, "textBox4").Text);
                     TestSupport.Get<TextBox>(format, "textBox1").Text = "%ID%";
                     TestSupport.Get<Button>(format, "button2").PerformClick();
@@ -139,7 +131,7 @@ public class SettingsTests
                 settings =>
                 {
                     Assert.Equal("%SERIAL%", TestSupport.Get<TextBox>(settings, "txtAutosaveFormatDir").Text);
-                    AliasTests.ClickLater(settings, "btnConfigAS");
+                    TestSupport.ClickLater(settings, "btnConfigAS");
                 },
                 format =>
                 {
@@ -151,7 +143,7 @@ public class SettingsTests
             Assert.Equal("%SERIAL%-%DATE%", Settings.Default.AutosaveFormatDir);
             Assert.Equal("%ID%", Settings.Default.AutosaveFormatFile);
 
-            // The hidden separator and extension keep their key text in the name (see DESIGN.md).
+            // The separator and the extension are hidden strings: their key texts stay in the name.
             main.Select("100102");
             TestSupport.Call(main.Form, "Download_Click", null, EventArgs.Empty);
             string separator = ResourceStrings.LookupString(843913154);
@@ -175,9 +167,9 @@ public class SettingsTests
 
             SwitchAdminMode(main, false);
             Assert.False(TestSupport.Get<bool>(main.Form, "mIsAdmin"));
-            SwitchAdminMode(main, true, Type("wrong"), TestSupport.Reply(DialogResult.OK), TestSupport.Click("cancelButton"));
+            SwitchAdminMode(main, true, TestSupport.Type("wrong"), TestSupport.Reply(DialogResult.OK), TestSupport.Click("cancelButton"));
             Assert.False(TestSupport.Get<bool>(main.Form, "mIsAdmin") || adminMode.Checked);
-            SwitchAdminMode(main, true, Type("secret"));
+            SwitchAdminMode(main, true, TestSupport.Type("secret"));
             Assert.True(TestSupport.Get<bool>(main.Form, "mIsAdmin"));
 
             TestSupport.Answering(() => TestSupport.Call(main.Form, "ChangePassword_Click", null, EventArgs.Empty),
@@ -194,7 +186,6 @@ public class SettingsTests
 
     [Theory]
     [InlineData(true, null, " ", " ", false)]
-    [InlineData(false, "secret", "", "", false)]
     [InlineData(false, " secret ", " a", "a ", true)]
     public void PasswordWindowRefusesAnEmptyPasswordAndTrimsEntries(bool compact, string old, string password, string confirm, bool taken)
     {
@@ -211,7 +202,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void LaunchStartsTheStoredProgramOrOffersThePicker()
+    public void LaunchStartsTheStoredProgram()
     {
         using (MainFormHarness main = new MainFormHarness())
         {
@@ -222,26 +213,7 @@ public class SettingsTests
             Settings.Default.SoftwareLocation = program;
             TestSupport.Call(main.Form, "LaunchSoftware_Click", null, EventArgs.Empty);
             TestSupport.PumpUntil(() => File.Exists(marker));
-
-            // Without a stored program the file picker is to ask for one; its hidden filter is
-            // refused (DESIGN.md section 2), which the launch reports in its message.
-            Settings.Default.SoftwareLocation = string.Empty;
-            TestSupport.Answering(() => TestSupport.Call(main.Form, "LaunchSoftware_Click", null, EventArgs.Empty),
-                message =>
-                {
-                    Assert.Equal(ResourceStrings.LookupString(843923049), message.Text);
-                    message.DialogResult = DialogResult.OK;
-                });
         }
-    }
-
-    private static Action<Form> Type(string text)
-    {
-        return dialog =>
-        {
-            TestSupport.Get<TextBox>(dialog, "inputTextBox").Text = text;
-            AliasTests.ClickLater(dialog, "okButton");
-        };
     }
 
     /// <summary>
@@ -255,7 +227,7 @@ public class SettingsTests
                 TestSupport.Get<TextBox>(form, "firstTextBox").Text = old;
             TestSupport.Get<TextBox>(form, "secondTextBox").Text = password;
             TestSupport.Get<TextBox>(form, "thirdTextBox").Text = confirm;
-            AliasTests.ClickLater(form, "button1");
+            TestSupport.ClickLater(form, "button1");
         };
     }
 

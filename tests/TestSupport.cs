@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -65,31 +66,44 @@ internal static class TestSupport
     }
 
     /// <summary>
-    /// Answers each modal dialog that opens while the action runs, in order: each answer gets the
-    /// dialog and closes it
+    /// Runs the action and answers the modal dialogs that open, in order, pumping after it until
+    /// every answer is used; a dialog still open a second after its answer gets the next one, and
+    /// a dialog beyond the answers is cancelled and fails the test
     /// </summary>
     internal static void Answering(Action action, params Action<Form>[] answers)
     {
         int next = 0;
+        Form last = null;
+        DateTime lastTime = DateTime.MinValue;
+        List<string> unexpected = new List<string>();
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (sender, e) =>
         {
             Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-            if (dialog == null || next >= answers.Length)
+            if (dialog == null || (dialog == last && DateTime.Now - lastTime < TimeSpan.FromSeconds(1)))
                 return;
-            answers[next++](dialog);
+            last = dialog;
+            lastTime = DateTime.Now;
+            if (next < answers.Length)
+            {
+                answers[next++](dialog);
+                return;
+            }
+            unexpected.Add(dialog.GetType().Name + " " + dialog.Text);
+            dialog.DialogResult = DialogResult.Cancel;
         };
         timer.Start();
         try
         {
             action();
+            PumpUntil(() => next == answers.Length);
         }
         finally
         {
             timer.Stop();
             timer.Dispose();
         }
-        Assert.Equal(answers.Length, next);
+        Assert.Empty(unexpected);
     }
 
     /// <summary>
@@ -106,6 +120,37 @@ internal static class TestSupport
     internal static Action<Form> Click(string buttonField)
     {
         return dialog => Get<Button>(dialog, buttonField).PerformClick();
+    }
+
+    /// <summary>
+    /// Clicks a button once the answer is over: Mono runs no timer tick while one is running, so
+    /// a dialog opened inside an answer would never be answered
+    /// </summary>
+    internal static void ClickLater(Form form, string button)
+    {
+        form.BeginInvoke((MethodInvoker)Get<Button>(form, button).PerformClick);
+    }
+
+    /// <summary>
+    /// An answer that types the text into the input dialog and clicks its OK
+    /// </summary>
+    internal static Action<Form> Type(string text)
+    {
+        return dialog =>
+        {
+            Get<TextBox>(dialog, "inputTextBox").Text = text;
+            ClickLater(dialog, "okButton");
+        };
+    }
+
+    /// <summary>
+    /// The text of a message box (Mono's message box form keeps it in a field); null for any
+    /// other window
+    /// </summary>
+    internal static string MessageText(Form box)
+    {
+        FieldInfo field = box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+        return field == null ? null : (string)field.GetValue(box);
     }
 
     /// <summary>

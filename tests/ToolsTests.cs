@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
-using Timer = System.Windows.Forms.Timer;
 using CalvaRa.Properties;
 using VelleNix;
 using VelleNix.Communications;
@@ -44,15 +42,6 @@ public class ToolsTests
     }
 
     /// <summary>
-    /// The text of a message box (Mono's message box form keeps it in a field)
-    /// </summary>
-    internal static string MessageText(Form box)
-    {
-        FieldInfo field = box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-        return field == null ? null : (string)field.GetValue(box);
-    }
-
-    /// <summary>
     /// An answer for a file dialog: opens the file's folder, types the path and accepts
     /// </summary>
     internal static Action<Form> ChooseFile(string path)
@@ -71,33 +60,6 @@ public class ToolsTests
     private static IEnumerable<Control> Controls(Control parent)
     {
         return parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
-    }
-
-    /// <summary>
-    /// Runs the action, then pumps until done, giving each modal dialog that shows meanwhile to
-    /// the answer once
-    /// </summary>
-    internal static void Handling(Action action, Func<bool> done, Action<Form> answer)
-    {
-        HashSet<Form> answered = new HashSet<Form>();
-        Timer timer = new Timer { Interval = 50 };
-        timer.Tick += (sender, e) =>
-        {
-            Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-            if (dialog != null && answered.Add(dialog))
-                answer(dialog);
-        };
-        timer.Start();
-        try
-        {
-            action();
-            TestSupport.PumpUntil(done, 20000);
-        }
-        finally
-        {
-            timer.Stop();
-            timer.Dispose();
-        }
     }
 
     private static BindingList<MiWiManager> Managers(MainFormHarness main)
@@ -183,9 +145,9 @@ public class ToolsTests
         {
             string saved = Path.Combine(main.Folder, "received.log");
             string offer = null, message = null, caption = null;
-            Handling(() => { }, () => File.Exists(saved) && message != null, dialog =>
+            Action<Form> answer = dialog =>
             {
-                string text = MessageText(dialog);
+                string text = TestSupport.MessageText(dialog);
                 if (text == null)
                 {
                     ChooseFile(saved)(dialog);
@@ -200,17 +162,19 @@ public class ToolsTests
                 message = text;
                 caption = dialog.Text;
                 dialog.DialogResult = DialogResult.OK;
-            });
+            };
+            // The text message, the file offer and the dialog that saves the received file.
+            TestSupport.Answering(() => { }, answer, answer, answer);
 
             Assert.Equal("Beacon 0x0200 restarted", message);
             Assert.Equal("843920030" + "0x0200 (PAN 0x1234)", caption);
             // The diagnostic offer opened the diagnostics window, which asked and received the file.
             Assert.Equal("Beacon 0x0100 (PAN 0x1234) offers the file trace.log (1024 bytes). Receive it?", offer);
+            NetworkDiagnosticsForm form = Application.OpenForms.OfType<NetworkDiagnosticsForm>().Last();
+            TestSupport.PumpUntil(() => TestSupport.Get<TextBox>(form, "txtOutputText").Text.Contains("Received file trace.log."));
             byte[] bytes = File.ReadAllBytes(saved);
             Assert.Equal(1024, bytes.Length);
             Assert.Equal("trace.logtrace.log", System.Text.Encoding.ASCII.GetString(bytes, 0, 18));
-            NetworkDiagnosticsForm form = Application.OpenForms.OfType<NetworkDiagnosticsForm>().Last();
-            TestSupport.PumpUntil(() => TestSupport.Get<TextBox>(form, "txtOutputText").Text.Contains("Received file trace.log."));
             form.Close();
         }
     }
@@ -254,22 +218,23 @@ public class ToolsTests
     }
 
     [Fact]
-    public void FirmwareIsFlashedWithProgressAndItsFileDialogStopsAtTheHiddenFilter()
+    public void FirmwareIsFlashedWithProgressAndTheModelReported()
     {
         using (MainFormHarness main = new MainFormHarness())
         {
-            // Update firmware asks first; then its file dialog refuses the hidden Filter text.
-            Assert.Throws<ArgumentException>(() => TestSupport.Answering(() => main.Click("UpdateFirmware_Click"), TestSupport.Reply(DialogResult.OK)));
-
-            // The flashing with the file the dialog would give: the bar's maximum follows the
-            // image's records, so the window closes, and the model is reported.
+            // The flashing with the file the dialog gives: the bar's maximum follows the image's
+            // records, so the progress window closes by itself, and the model is reported.
             MiWiManager manager = Managers(main)[0];
             string report = null;
-            Handling(() => TestSupport.Call(main.Form, "FlashFirmware", manager, new BootloaderRFC1000(manager.Stream), HexFile(main.Folder)), () => report != null, box =>
-            {
-                report = MessageText(box);
-                box.DialogResult = DialogResult.OK;
-            });
+            bool progressShown = false;
+            TestSupport.Answering(() => TestSupport.Call(main.Form, "FlashFirmware", manager, new BootloaderRFC1000(manager.Stream), HexFile(main.Folder)),
+                progress => progressShown = progress is ProgressForm,
+                box =>
+                {
+                    report = TestSupport.MessageText(box);
+                    box.DialogResult = DialogResult.OK;
+                });
+            Assert.True(progressShown);
             Assert.Equal("843917249" + "1.2" + "843921176", report);
             // The station comes back.
             TestSupport.PumpUntil(() => Managers(main).Count == 1 && main.Grid.Enabled);

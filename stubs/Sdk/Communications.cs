@@ -458,7 +458,6 @@ namespace VelleNix.Communications
     {
         public enum SIReturnCode
         {
-            SI_SUCCESS = 0,
             SI_INVALID_PARAMETER = 1,
             SI_INVALID_REQUEST_LENGTH = 2,
             SI_GLOBAL_DATA_ERROR = 3
