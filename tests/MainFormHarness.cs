@@ -23,7 +23,7 @@ internal sealed class MainFormHarness : IDisposable
     internal MainFormHarness(bool withStation = true, bool withPackets = false, Action<XDocument> editStation = null)
     {
         Folder = TestSupport.NewTempDirectory();
-        Settings.Default.Reset();
+        TestSupport.ResetSettings();
         // The companion software is not here: any existing file stands for it, so the start does not
         // stop to say it is missing.
         Settings.Default.SoftwareLocation = typeof(MainFormHarness).Assembly.Location;

@@ -198,7 +198,7 @@ public class SettingsTests
                 TestSupport.Answering(() => form.ShowDialog(), Password(old, password, confirm), TestSupport.Reply(DialogResult.OK), TestSupport.Click("button2"));
         }
         Assert.Equal((taken ? "a" : "secret").GetMD5Hash(), Settings.Default.AdminPassword);
-        Settings.Default.Reset();
+        TestSupport.ResetSettings();
     }
 
     [Fact]

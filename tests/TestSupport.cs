@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using CalvaRa.Properties;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -165,6 +168,17 @@ internal static class TestSupport
                 path = Path.GetDirectoryName(path);
             return path;
         }
+    }
+
+    /// <summary>
+    /// Gives every setting its default; Mono's Settings.Reset saves the loaded values back, so a
+    /// setting a test saved would reach the next test and the next run
+    /// </summary>
+    internal static void ResetSettings()
+    {
+        foreach (SettingsProperty property in Settings.Default.Properties)
+            Settings.Default[property.Name] = TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString((string)property.DefaultValue);
+        Settings.Default.Save();
     }
 
     internal static string NewTempDirectory()
