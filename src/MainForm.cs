@@ -1275,7 +1275,8 @@ public sealed partial class MainForm : Form
     private void CheckMachineHash()
     {
         // The machine name hash ties the admin password to this machine. On first run the hash is
-        // stored. On a mismatch the password is cleared and admin access is open.
+        // stored. On a mismatch the password is cleared, admin access is open and this machine's
+        // hash is stored, so a password set afterwards is kept.
         string hash = Environment.MachineName.GetMD5Hash();
         if (CalvaRa.Properties.Settings.Default.HashCheck == string.Empty)
         {
@@ -1284,7 +1285,10 @@ public sealed partial class MainForm : Form
         }
 
         if (string.Compare(CalvaRa.Properties.Settings.Default.HashCheck, hash) != 0)
+        {
             CalvaRa.Properties.Settings.Default.AdminPassword = string.Empty;
+            CalvaRa.Properties.Settings.Default.HashCheck = hash;
+        }
     }
 
     /// <summary>
@@ -1322,14 +1326,16 @@ public sealed partial class MainForm : Form
                 RegistryKey key = this.FindNewestKey(keyPath);
                 if (key != null)
                 {
-                    CalvaRa.Properties.Settings.Default.SoftwareLocation = key.GetValue(ResourceStrings.LookupString(843916592)).ToString();
+                    using (key)
+                        CalvaRa.Properties.Settings.Default.SoftwareLocation = key.GetValue(ResourceStrings.LookupString(843916592)).ToString();
                     return;
                 }
 
                 key = this.FindNewestKey(alternatePath);
                 if (key != null)
                 {
-                    CalvaRa.Properties.Settings.Default.SoftwareLocation = key.GetValue(ResourceStrings.LookupString(843916494)).ToString() + ResourceStrings.LookupString(843916501);
+                    using (key)
+                        CalvaRa.Properties.Settings.Default.SoftwareLocation = key.GetValue(ResourceStrings.LookupString(843916494)).ToString() + ResourceStrings.LookupString(843916501);
                     return;
                 }
 
@@ -1395,9 +1401,9 @@ public sealed partial class MainForm : Form
         if (key == null)
             return null;
 
-        // If no candidate parsed, bestName stays empty and the subkey is opened with an empty
-        // name.
-        return key.OpenSubKey(bestName);
+        // If no candidate parsed, bestName stays empty and there is no newest sub key.
+        using (key)
+            return bestName == string.Empty ? null : key.OpenSubKey(bestName);
     }
 
     #endregion
@@ -1650,11 +1656,11 @@ public sealed partial class MainForm : Form
     /// </summary>
     private void AttachManagerAsync(object state)
     {
-        // Runs twice. On the UI thread it requeues itself to the thread pool, and on the pool
-        // thread it calls AttachProvider.
+        // Runs twice. On the UI thread it requeues itself to the thread pool, and the pool thread
+        // hands AttachProvider back to the UI thread, as it changes menus and shows messages.
         if (this.InvokeRequired)
         {
-            this.AttachProvider(state as MiWiManager);
+            this.BeginInvoke(new MethodInvoker(() => this.AttachProvider(state as MiWiManager)));
             return;
         }
 
@@ -1829,6 +1835,7 @@ public sealed partial class MainForm : Form
         device.StartCompleted -= new Device.StartCompletedEventHandler(this.StartCompleted);
         device.StopCompleted -= new Device.StopCompletedEventHandler(this.StopCompleted);
         device.DownloadCompleted -= new Device.DownloadCompletedEventHandler(this.DownloadCompleted);
+        device.RealtimeReadingRetrieved -= new EventHandler<RealTimeReadingsRetrievedEventArgs>(this.RealtimeReadingRetrieved);
         miwi.AlarmEventTriggered -= new EventHandler<WirelessAlarmEventArgs>(this.Device_AlarmEventTriggered);
         // Repaints the row once with the handlers already unhooked, so the grid reflects the
         // removal.
@@ -2436,6 +2443,8 @@ public sealed partial class MainForm : Form
             return;
 
         MiWiDevice device = (MiWiDevice)deviceDataGridView.Rows[e.RowIndex].DataBoundItem;
+        // The row is read-only again until the next double click on a ready logger.
+        deviceDataGridView.Rows[e.RowIndex].ReadOnly = true;
         string ebay = this.deviceDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].EditedFormattedValue.ToString();
         // An empty edit returns before notifications are switched back on. CellValidating already
         // cancels empty values.

@@ -134,6 +134,8 @@ public sealed partial class SelectionAwareGrid : DataGridView
 
         if (CurrentCell != null && CurrentCell.IsInEditMode)
         {
+            if (e.Button == MouseButtons.Left)
+                _leftMouseDown = false;
             base.OnMouseUp(e);
             return;
         }

@@ -22,6 +22,7 @@ public sealed class SortableBindingList<T> : SynchronizedBindingList<T>
             _sortProperty = property;
             items.Sort(new PropertyComparer<T>(_sortProperty, _sortDirection));
             _isSorted = true;
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
     }
 

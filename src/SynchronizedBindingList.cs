@@ -36,6 +36,6 @@ public class SynchronizedBindingList<T> : BindingList<T>
         }
 
         EventHandler<ListChangedEventArgs> handler = RaiseListChanged;
-        _synchronizingObject.BeginInvoke(handler, new object[] { null, e });
+        _synchronizingObject.Invoke(handler, new object[] { null, e });
     }
 }

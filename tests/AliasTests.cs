@@ -49,6 +49,14 @@ public class AliasTests
             // 45 +- 8 %RH plus the channel's calibration offset of 1.5.
             Assert.InRange(reading.Values[1].Value, 38.0, 55.0);
 
+            // The logger goes and comes back: each of its readings is still sent once.
+            TestSupport.Call(main.Form, "Manager_LoggerRemoved", main.Device("100102"));
+            TestSupport.Call(main.Form, "Manager_LoggerAttached", main.Device("100102"));
+            int sent = server.Calls("Send", "LabTag").Count();
+            TestSupport.PumpUntil(() => server.Calls("Send", "LabTag").Count() >= sent + 4);
+            OpcCall[] good = server.Calls("Send", "LabTag").Where(call => call.Quality == OPCQuality.Good).ToArray();
+            Assert.Equal(good.Length, good.Select(call => call.Time).Distinct().Count());
+
             main.Select("100102");
             TestSupport.Call(main.Form, "StopSelected_Click", null, EventArgs.Empty);
             TestSupport.PumpUntil(() => server.Has("Send", "LabTag", call => call.Quality == OPCQuality.OutOfService && call.Values.All(value => value == null)));
@@ -203,6 +211,7 @@ public class AliasTests
         internal int Channels;
         internal double?[] Values;
         internal OPCQuality Quality;
+        internal DateTime Time;
     }
 
     /// <summary>
@@ -255,7 +264,7 @@ public class AliasTests
 
         public bool Send(string tagID, double?[] tagValue, OPCQuality quality, DateTime arrivalTime)
         {
-            Add(new OpcCall { Kind = "Send", Tag = tagID, Values = tagValue, Quality = quality });
+            Add(new OpcCall { Kind = "Send", Tag = tagID, Values = tagValue, Quality = quality, Time = arrivalTime });
             return tagID != Refused;
         }
 

@@ -35,6 +35,10 @@ public class LoggerTests
             Assert.Equal(SortOrder.Ascending, main.Grid.SortOrder);
             TestSupport.Pump(100);
             Assert.Equal(new[] { "100102" }, Selected(main));
+            // Sorting the list moves the selection with its logger.
+            TestSupport.Get<BindingSource>(main.Form, "bindingSource").Sort = "SerialNumber DESC";
+            TestSupport.Pump(100);
+            Assert.Equal(new[] { "100102" }, Selected(main));
 
             // Searching by serial only: the first option off, through its own click.
             CheckBoxHost options = TestSupport.Get<CheckBoxHost>(main.Form, "searchOptions");
@@ -310,6 +314,17 @@ public class LoggerTests
             Assert.True(main.Grid.Enabled);
             Assert.Equal(5, main.Grid.Rows.Count);
             Assert.Empty(Selected(main));
+
+            // Loggers the station's thread reports again leave the grid in step with the list.
+            MiWiDevice[] again = main.Devices.Take(2).ToArray();
+            System.Threading.Thread station = new System.Threading.Thread(() =>
+            {
+                System.Threading.Thread.Sleep(100);
+                Array.ForEach(again, device => TestSupport.Call(main.Form, "Manager_LoggerAttached", device));
+            });
+            station.Start();
+            TestSupport.PumpUntil(() => !station.IsAlive);
+            Assert.Equal(TestSupport.Get<SortableBindingList<MiWiDevice>>(main.Form, "BindList").Count, main.Grid.Rows.Count);
 
             TestSupport.Answering(() => Item(main, "killAllButton").PerformClick(), TestSupport.Reply(DialogResult.Yes));
             TestSupport.PumpUntil(() => main.Grid.Rows.Cast<DataGridViewRow>().All(row => row.DefaultCellStyle.BackColor == Color.Gray));

@@ -160,9 +160,15 @@ public class SettingsTests
         {
             ToolStripMenuItem adminMode = TestSupport.Get<ToolStripMenuItem>(main.Form, "adminModeMenuItem");
             Assert.True(TestSupport.Get<bool>(main.Form, "mIsAdmin"));
+            // Settings from another machine: their password is dropped, one set here is kept.
+            Settings.Default.HashCheck = "another machine";
+            Settings.Default.AdminPassword = "theirs".GetMD5Hash();
+            TestSupport.Call(main.Form, "CheckMachineHash");
+            Assert.Equal(string.Empty, Settings.Default.AdminPassword);
             TestSupport.Answering(() => TestSupport.Call(main.Form, "SetPassword_Click", null, EventArgs.Empty),
                 Password(null, "secret", "other"), TestSupport.Reply(DialogResult.OK), Password(null, "secret", "secret"));
             Settings.Default.Reload();
+            TestSupport.Call(main.Form, "CheckMachineHash");
             Assert.Equal("secret".GetMD5Hash(), Settings.Default.AdminPassword);
 
             SwitchAdminMode(main, false);
