@@ -31,13 +31,13 @@ internal sealed partial class AboutDialog : Form
         // Only the first manager is shown; with none, the whole wireless panel is hidden.
         if (managers.Count > 0)
         {
-            lblNumberNetworkBeacons.Visible = false;
+            lblProcessingNetworkBeacons.Visible = false;
             MiWiManager manager = managers[0];
 
-            lblProcessingNetworkBeacons.Text += "\r\n" + manager.MyAddress.ToLongString();
-            lblMiWiMacAddress.Text += "\r\n" + manager.MyRevision;
+            lblMiWiMacAddress.Text += "\r\n" + manager.MyAddress.ToLongString();
+            lblRevision.Text += "\r\n" + manager.MyRevision;
             // Beacon count as of when the dialog is built; it is not refreshed afterwards.
-            lblRevision.Text += "\r\n" + manager.NetworkBeacons.Count;
+            lblNumberNetworkBeacons.Text += "\r\n" + manager.NetworkBeacons.Count;
         }
         else
         {
@@ -61,6 +61,7 @@ internal sealed partial class AboutDialog : Form
         TextViewerForm vc = new TextViewerForm();
         vc.Owner = this;
         vc.ShowDialog();
+        vc.Dispose();
     }
 
     #endregion

@@ -18,8 +18,9 @@ public class DialogTests
             TestSupport.Answering(() => TestSupport.Get<ToolStripMenuItem>(main.Form, "aboutMenuItem").PerformClick(), about =>
             {
                 Assert.True(TestSupport.Get<Panel>(about, "gbMiWi").Visible);
-                shown = new[] { "lblProductVersion", "lblDLLVersion", "lblDriverVersion", "lblProcessingNetworkBeacons", "lblMiWiMacAddress", "lblRevision" }
+                shown = new[] { "lblProductVersion", "lblDLLVersion", "lblDriverVersion", "lblMiWiMacAddress", "lblRevision", "lblNumberNetworkBeacons" }
                     .Select(label => TestSupport.Get<Label>(about, label).Text).ToArray();
+                Assert.True(TestSupport.Get<Label>(about, "lblNumberNetworkBeacons").Visible);
                 TestSupport.Answering(() => TestSupport.Get<Button>(about, "btnCheckExe").PerformClick(), text =>
                 {
                     viewer = text is TextViewerForm && text.Owner == about;
@@ -28,7 +29,7 @@ public class DialogTests
                 about.Close();
             });
             Assert.Equal(new[] { typeof(MainForm).Assembly.GetName().Version.ToString(), "DLL Version\r\nDLL: Not Installed", "Driver Version\r\nDriver: Not Installed",
-                "Looking For/\r\n02:00:00:00:00:00:10:01", "Mac Address\r\n1.2", "Stack Revision: N/A\r\n2" }, shown);
+                "Mac Address\r\n02:00:00:00:00:00:10:01", "Stack Revision: N/A\r\n1.2", "# Beacons: N/A\r\n2" }, shown);
             Assert.True(viewer);
         }
 
