@@ -65,6 +65,7 @@ public sealed class ExceptionDialog : Form
         detailsButton.TabIndex = 2;
         detailsButton.Text = ResourceStrings.LookupString(843913516);
         detailsButton.UseVisualStyleBackColor = true;
+        detailsButton.Click += detailsButton_Click;
         // 
         // exitButton
         // 
@@ -87,6 +88,7 @@ public sealed class ExceptionDialog : Form
         Controls.Add(messageLabel);
         Name = ResourceStrings.LookupString(843913427);
         Text = ResourceStrings.LookupString(843913443);
+        FormClosed += ExceptionDialog_FormClosed;
         ResumeLayout(false);
         PerformLayout();
     }
@@ -96,9 +98,19 @@ public sealed class ExceptionDialog : Form
         return _isShowing;
     }
 
+    private void detailsButton_Click(object sender, EventArgs e)
+    {
+        messageTextBox.Text = _exception.ToString();
+    }
+
     private void exitButton_Click(object sender, EventArgs e)
     {
         Application.Exit();
+        _isShowing = false;
+    }
+
+    private void ExceptionDialog_FormClosed(object sender, FormClosedEventArgs e)
+    {
         _isShowing = false;
     }
 }

@@ -47,7 +47,10 @@ public class StartTests
 
                 ExceptionDialog dialog = Application.OpenForms.OfType<ExceptionDialog>().Single();
                 Assert.Equal("paint failed", TestSupport.Get<TextBox>(dialog, "messageTextBox").Text);
+                TestSupport.Get<Button>(dialog, "detailsButton").PerformClick();
+                Assert.Contains("InvalidOperationException: paint failed", TestSupport.Get<TextBox>(dialog, "messageTextBox").Text);
                 dialog.Close();
+                Assert.False(dialog.IsShowing());
             }
         }
         finally
