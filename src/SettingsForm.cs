@@ -697,9 +697,9 @@ public sealed class SettingsForm : Form
         //Get initial directory
         string initialDirectory;
         string temp = this.txtSoftwareLocation.Text.Trim();
-        if ((temp != string.Empty) && System.IO.File.Exists(temp) && System.IO.Directory.Exists(temp.Remove(temp.LastIndexOf(@"\"))))
+        if ((temp != string.Empty) && System.IO.File.Exists(temp) && System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(temp)))
         {
-            initialDirectory = temp.Remove(temp.LastIndexOf(@"\"));
+            initialDirectory = System.IO.Path.GetDirectoryName(temp);
         }
         else
         {
@@ -719,6 +719,7 @@ public sealed class SettingsForm : Form
             this.txtSoftwareLocation.Text = openFileDialog.FileName;
         });
         openFileDialog.ShowDialog();
+        openFileDialog.Dispose();
     }
 
     /// <summary>
@@ -730,7 +731,7 @@ public sealed class SettingsForm : Form
         string temp = this.txtAutosaveDir.Text.Trim();
         if ((temp == string.Empty) || !System.IO.Directory.Exists(temp))
         {
-            initialDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+            initialDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
         else
         {
@@ -743,6 +744,7 @@ public sealed class SettingsForm : Form
         {
             this.txtAutosaveDir.Text = folderBrowserDialog.SelectedPath;
         }
+        folderBrowserDialog.Dispose();
     }
 
     /// <summary>
@@ -782,7 +784,7 @@ public sealed class SettingsForm : Form
         }
         else
         {
-            lblTimeoutValue.Text = ((int)timeout.TotalHours) + " hours";
+            lblTimeoutValue.Text = timeout.TotalHours.ToString("0.##") + " hours";
         }
     }
 
@@ -796,11 +798,11 @@ public sealed class SettingsForm : Form
     }
 
     /// <summary>
-    /// Disables auto-save if its directory is invalid
+    /// Closes the window without saving, also after OK was refused
     /// </summary>
     private void btnCancel_Click(object sender, EventArgs e)
     {
-        this.OptionsForm_ValidateBrowse();
+        allowClose = true;
         this.DialogResult = DialogResult.Cancel;
     }
 

@@ -96,9 +96,12 @@ public class SettingsTests
             Assert.Equal(30, Settings.Default.WarningLowBatteryPercent);
             Assert.Equal(main.Folder, Settings.Default.AutosaveDir);
 
+            Settings.Default.ASSaveDataset = true;
+            Settings.Default.Save();
             TestSupport.Answering(() => TestSupport.Call(main.Form, "Settings_Click", null, EventArgs.Empty),
                 settings =>
                 {
+                    TestSupport.Get<TextBox>(settings, "txtAutosaveDir").Text = missing;
                     TestSupport.Get<TextBox>(settings, "txtAutosaveFormatDir").Text = "%ID%";
                     TestSupport.Get<DomainUpDown>(settings, "cmbBattery").Text = "40";
                     TestSupport.Get<Button>(settings, "btnCancel").PerformClick();
@@ -106,6 +109,7 @@ public class SettingsTests
             Settings.Default.Reload();
             Assert.Equal("%SERIAL%", Settings.Default.AutosaveFormatDir);
             Assert.Equal(30, Settings.Default.WarningLowBatteryPercent);
+            Assert.True(Settings.Default.ASSaveDataset);
         }
     }
 
