@@ -270,10 +270,10 @@ public sealed class ReadingRateDialog : Form
         {
             string message = ResourceStrings.LookupString(843931510);
             message += "This rate may cause some or all of the devices to complete their configures improperly.\n\n";
-            // Picks the first listed rate whose rounded devices-per-second is at most 10; First
-            // throws if no listed rate meets that.
-            var rate = cmbReadingRate.Items.OfType<VelleNix.Device.ReadingRateInfo>().First(CheckRate);
-            message += "It is reccommended to choose a slower rate greater than " + rate.ToString().ToLower() + ".\n\n";
+            // Picks the first listed rate whose rounded devices-per-second is at most 10; when no
+            // listed rate meets that, the recommendation is left out.
+            var rate = cmbReadingRate.Items.OfType<VelleNix.Device.ReadingRateInfo>().FirstOrDefault(CheckRate);
+            if (rate != null) message += "It is reccommended to choose a slower rate greater than " + rate.ToString().ToLower() + ".\n\n";
             message += "Are you sure you want to continue?";
             if (MessageBox.Show(this, message, "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes) { return; }
         }
@@ -282,15 +282,15 @@ public sealed class ReadingRateDialog : Form
         int pct = 0;
         if (rdoOverride.Checked) { pct = tbStart.Value; }
         else { pct = Properties.Settings.Default.UpdateRatePercentOptions; }
-        // Without an override the saved options percentage is used, not the slider value, though
-        // the slider value is still saved below.
+        // Without an override the saved options percentage is used, not the slider value, and
+        // the saved start percentage is kept.
         start = GetOpt((int)((VelleNix.Device.ReadingRateInfo)cmbReadingRate.SelectedItem).Seconds, pct);
 
         DebugOut.WriteLine(string.Format("Devices: {0}, ReadingRate: {1}, StartRate: {2}", _devices.Count, _rateSeconds, start));
 
         Properties.Settings.Default.UpdateRateOverride = rdoOverride.Checked;
         Properties.Settings.Default.StartReadingRateSeconds = (int)((VelleNix.Device.ReadingRateInfo)cmbReadingRate.SelectedItem).Seconds;
-        Properties.Settings.Default.UpdateRatePercentStart = tbStart.Value;
+        if (rdoOverride.Checked) { Properties.Settings.Default.UpdateRatePercentStart = tbStart.Value; }
         Properties.Settings.Default.Save();
 
         // The first device's clone carries the shared settings every device is started with.

@@ -181,6 +181,10 @@ public class LoggerTests
                 TestSupport.PumpUntil(() => main.Device(serial).OnlineStatus == enumDeviceOnlineStatus.LoggingStarted);
             // The automatic start rate for one second at the default 50 %.
             Assert.Equal(14, main.Device("100102").WirelessStatus.SlowUpdateInterval);
+
+            // Too many loggers for any listed rate: the warning comes all the same.
+            using (ReadingRateDialog many = new ReadingRateDialog(Enumerable.Repeat(main.Device("100102"), 7000).ToList(), true))
+                TestSupport.Answering(() => TestSupport.Call(many, "OkBtn_Click", null, EventArgs.Empty), TestSupport.Reply(DialogResult.No));
         }
     }
 
