@@ -31,7 +31,9 @@ public sealed partial class ChoiceDialog : Form
     {
         ChoiceDialog dlg = new ChoiceDialog(owner, text);
         dlg.ShowDialog();
-        // Result is read after the modal loop returns; this method does not dispose the dialog.
+        // Result is a plain field, read after the modal loop returns and still there once the
+        // dialog is disposed.
+        dlg.Dispose();
         return dlg.Result;
     }
 

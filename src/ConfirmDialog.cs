@@ -16,7 +16,9 @@ public sealed partial class ConfirmDialog : Form
         form.ShowDialog();
         // The dialog result is ignored; only the checkbox state is returned, so closing by OK or
         // Enter both report whether the opt-in was ticked.
-        return form.IsChecked();
+        bool isChecked = form.IsChecked();
+        form.Dispose();
+        return isChecked;
     }
 
     protected override void Dispose(bool disposing)
