@@ -417,8 +417,10 @@ public sealed class NetworkDiagnosticsForm : Form
             return;
         }
 
-        // This shows the routes of whichever row is selected when the getter finishes, which may
-        // not be the beacon that was queried.
+        // The routes tab belongs to the selected beacon, so its routes are shown again; the queried
+        // beacon's routes show when it is selected. With no row selected that tab is hidden.
+        if (dgvBeaconList.SelectedRows.Count != 1)
+            return;
         RFC1000Beacon beacon = dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon;
         etShow(beacon);
     }
@@ -642,7 +644,8 @@ public sealed class NetworkDiagnosticsForm : Form
     private void sendMessageToolStripMenuItem_Click_1(object sender, EventArgs e)
     {
         this.SelectedManager.DebugText = txtTimestamp.Text;
-        string path = @"C:\Users\jdoe\Desktop\MDA_1.4.9.0\MDA_1.4.9.0\MDA_1263m_patch\DEBUGINFO.txt";
+        string path = Path.Combine(Path.GetDirectoryName(Logger.GetFilePath()), "DEBUGINFO.txt");
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.AppendAllText(path, DateTime.Now + @" RECV ::     :: '" + txtTimestamp.Text + "'\r\n");
 
 
@@ -680,7 +683,8 @@ public sealed class NetworkDiagnosticsForm : Form
         MiWiManager manager = o as MiWiManager;
 
         // The dictionary is rebuilt on every scan, so results never carry over from an earlier
-        // scan. Each beacon is traced at most once and pinged at most once per scan.
+        // scan, and each scan thread has its own. Each beacon is traced at most once and pinged at
+        // most once per scan.
         m_TreeAddressInfoDict = new Dictionary<RFC1000Beacon, BeaconStats>();
 
         // This works on a snapshot, because NetworkBeacons can gain entries while the scan
@@ -699,7 +703,7 @@ public sealed class NetworkDiagnosticsForm : Form
                 {
                     // Hops found in the beacon list print as ":->"; hops that are not in the list
                     // print as ":~>" followed by "!!".
-                    var match = manager.NetworkBeacons.FirstOrDefault(beacon => beacon.Address == hop);
+                    var match = manager.NetworkBeacons.ToArray().FirstOrDefault(beacon => beacon.Address == hop);
                     if (match != null)
                         sb.AppendFormat(":->{0}", match.Address);
                     else
@@ -757,7 +761,7 @@ public sealed class NetworkDiagnosticsForm : Form
                         // at most about 1.5 s per hop before it is given up.
                         for (int count = 0; count < 3; count++)
                         {
-                            beacon = manager.NetworkBeacons.FirstOrDefault(n => n.Address == item);
+                            beacon = manager.NetworkBeacons.ToArray().FirstOrDefault(n => n.Address == item);
 
                             if (beacon != null)
                                 break;
@@ -859,6 +863,9 @@ public sealed class NetworkDiagnosticsForm : Form
     {
         if (disposing && (components != null))
             components.Dispose();
+        // The long-lived manager would otherwise keep delivering packets to this closed form.
+        if (disposing && _LastManager != null)
+            _LastManager.DeRegisterPacketReceiver(new PacketReceivedEvent(WillowTag_PacketReceivedEvent));
 
         base.Dispose(disposing);
     }
@@ -986,7 +993,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.pingRFC1000DevicesToolStripMenuItem.Name = "pingRFC1000DevicesToolStripMenuItem";
         this.pingRFC1000DevicesToolStripMenuItem.Size = new System.Drawing.Size(163, 22);
         this.pingRFC1000DevicesToolStripMenuItem.Text = "Ping Beacons";
-        this.pingRFC1000DevicesToolStripMenuItem.Click += new System.EventHandler(this.btnBroadcastKillCommand_Click);
+        this.pingRFC1000DevicesToolStripMenuItem.Click += new System.EventHandler(this.pingBeacon_Click);
         // 
         // traceRouteToolStripMenuItem
         // 
@@ -1294,7 +1301,8 @@ public sealed class NetworkDiagnosticsForm : Form
         this.PerformLayout();
 
     }
-    Dictionary<RFC1000Beacon, BeaconStats> m_TreeAddressInfoDict;
+    [ThreadStatic]
+    static Dictionary<RFC1000Beacon, BeaconStats> m_TreeAddressInfoDict;
     private MiWiManager _LastManager;
 
     #endregion

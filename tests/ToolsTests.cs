@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using CalvaRa.Properties;
 using VelleNix;
@@ -106,6 +107,16 @@ public class ToolsTests
             button("btnGetRREP");
             TestSupport.PumpUntil(() => routes.Text.Contains("0) 0x0000 via 0x0000, 1 hop"));
             Assert.Contains("1) 0x0200 via 0x0200, 1 hop", routes.Text);
+            // Routes that come after the selection was cleared are not shown.
+            DebugOut.AddDebugFilter("SDK", true);
+            lock (debug.Lines) debug.Lines.Clear();
+            button("btnGetRREP");
+            beacons.ClearSelection();
+            TestSupport.PumpUntil(() => debug.Has("Route table of 0x0100 succeeded"));
+            TestSupport.Pump(500);
+            DebugOut.AddDebugFilter("SDK", false);
+            Assert.False(debug.Has("handler failed"));
+            beacons.Rows[0].Selected = true;
 
             Reports("Ping to 0x0100 (PAN 0x1234) succeeded.", () => item("pingBeaconToolStripMenuItem"));
             Reports("1) 0x0100", () => item("traceRouteToolStripMenuItem"));
@@ -118,7 +129,12 @@ public class ToolsTests
             Reports("TX beacon request to 0x0100", () => item("pingDevicesToolStripMenuItem"));
             Reports("TX message to 0x0100: 00 7B", () => item("sendMessageToolStripMenuItem1"));
             Reports("TX message to 0x0100: 12 31 02 00 00 00 00 00 10 01 00", () => item("sht1xModuleToolStripMenuItem"));
-            Reports("TX broadcast: 12 4E", () => item("pingRFC1000DevicesToolStripMenuItem"));
+            output.Clear();
+            Reports("Ping to 0x0100 (PAN 0x1234) succeeded.", () => item("pingRFC1000DevicesToolStripMenuItem"));
+            // Timestamp notes the text beside the debug record and tells the beacons.
+            TestSupport.Get<TextBox>(form, "txtTimestamp").Text = main.Folder;
+            Reports("TX broadcast: 12 49", () => button("btnTimestamp"));
+            Assert.Contains("RECV ::     :: '" + main.Folder + "'", File.ReadAllText(Path.Combine(Path.GetDirectoryName(Logger.GetFilePath()), "DEBUGINFO.txt")));
             Reports("TX text 'hello' to 0x0100", () => TestSupport.Answering(() => item("sendMessageToolStripMenuItem"), dialog =>
             {
                 TestSupport.Get<TextBox>(dialog, "inputTextBox").Text = "hello";
@@ -134,6 +150,36 @@ public class ToolsTests
             TestSupport.PumpUntil(() => output.Text.Contains("0x0200 (PAN 0x1234) - "));
             Assert.Contains("0x0100 (PAN 0x1234) - ", output.Text);
             Assert.Contains(":->0x0100 (PAN 0x1234):->0x0200 (PAN 0x1234)", output.Text);
+            // A second scan started while the first runs leaves the first one's results whole.
+            DebugOut.AddDebugFilter(Strings.TreeScanLog, true);
+            List<Thread> scans = new List<Thread>();
+            ManualResetEvent[] gates = { new ManualResetEvent(false), new ManualResetEvent(false) };
+            DebugOut.GenericStringDelegate hold = (category, line) =>
+            {
+                int index;
+                lock (scans)
+                {
+                    if (!line.StartsWith("About to trace") || scans.Contains(Thread.CurrentThread))
+                        return;
+                    scans.Add(Thread.CurrentThread);
+                    index = scans.Count - 1;
+                }
+                gates[index].WaitOne();
+            };
+            DebugOut.DebugStringOut += hold;
+            output.Clear();
+            button("btnTreeScan2");
+            TestSupport.PumpUntil(() => scans.Count == 1);
+            button("btnTreeScan2");
+            TestSupport.PumpUntil(() => scans.Count == 2);
+            gates[0].Set();
+            TestSupport.PumpUntil(() => output.Text.Contains("Discovered Routes"));
+            string first = output.Text;
+            gates[1].Set();
+            TestSupport.PumpUntil(() => output.Text.Length > first.Length);
+            DebugOut.DebugStringOut -= hold;
+            DebugOut.AddDebugFilter(Strings.TreeScanLog, false);
+            Assert.Matches("0x0100 \\(PAN 0x1234\\) - .*:->0x0100", first);
             form.Close();
         }
     }
