@@ -218,11 +218,12 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
         Int32 errorCode = Marshal.GetLastWin32Error();
         IntPtr buffer = IntPtr.Zero; 
         // The flags ask the system to allocate the text buffer and to ignore inserts. Error 0
-        // gives text from the system too.
+        // gives text from the system too. FreeHGlobal releases the buffer with LocalFree.
         UInt32 length = FormatMessage(0x00001300, IntPtr.Zero, (uint)errorCode, 0, ref buffer, 0, IntPtr.Zero);
         if (length > 0)
         { 
             String systemMessage = Marshal.PtrToStringAnsi(buffer);
+            Marshal.FreeHGlobal(buffer);
             message += systemMessage;
         }
 
@@ -250,11 +251,10 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
     {
         if (disposed == false)
         {
-            // ReleaseHandle detaches this object from the native window; it does not destroy that
-            // window.
+            // The hidden window created in the constructor is destroyed.
             if (!(this.Handle.Equals(IntPtr.Zero)))
             {
-                ReleaseHandle();
+                DestroyHandle();
             }
         }
         disposed = true;
@@ -353,7 +353,7 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
         while (true)
         {
             // The count is read outside the lock. The loop ends only when the queue looks empty,
-            // and workerRunning is cleared after that under the lock.
+            // and workerRunning is cleared after that under the lock only if it still is empty.
             if (pendingBuffers.Count == 0)
                 break;
 
@@ -368,7 +368,11 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
         try
         {
             System.Threading.Monitor.Enter(queueLock, ref lockTaken);
-            workerRunning = false;
+            // A buffer enqueued between the check above and this lock saw this worker still
+            // running and started none, so a worker is started for it here.
+            workerRunning = pendingBuffers.Count > 0;
+            if (workerRunning)
+                System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.WorkerLoop));
         }
         finally
         {
@@ -389,18 +393,19 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
         {
             System.Threading.Monitor.Enter(queueLock, ref lockTaken);
 
-            // The leading count byte holds only the low eight bits of the number of buffers, so
-            // 256 queued buffers go out as 0 and 300 as 44. The buffers are joined with no
-            // separators, so the receiver must know each one's length.
-            message.Add((byte)pendingBuffers.Count); //  send count out
-            foreach (Byte[] temp in pendingBuffers)
+            // The leading count byte holds at most 255, so a batch takes at most 255 buffers and
+            // the rest wait for the next batch. The buffers are joined with no separators, so the
+            // receiver must know each one's length.
+            int count = Math.Min(pendingBuffers.Count, 255);
+            message.Add((byte)count); //  send count out
+            foreach (Byte[] temp in pendingBuffers.GetRange(0, count))
                 message.AddRange(temp);
             // Two zero bytes always end the batch, even when the count byte reads zero.
             message.Add((byte)0);
             message.Add((byte)0);
-            // The queue is emptied while the lock is still held, so a buffer enqueued during the
-            // send is kept for the next batch and not lost.
-            pendingBuffers.Clear();
+            // The sent buffers are removed while the lock is still held, so a buffer enqueued
+            // during the send is kept for the next batch and not lost.
+            pendingBuffers.RemoveRange(0, count);
         }
         finally
         {
@@ -428,9 +433,9 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
     {
         List<Byte> message = new List<Byte>();
 
-        // The count goes out as a single byte, so 256 names would be sent as 0. An empty array
-        // sends nothing.
-        if (serialNumbers.Length < 1 || serialNumbers.Length > 256)
+        // The count goes out as a single byte, so more than 255 names send nothing. An empty
+        // array sends nothing.
+        if (serialNumbers.Length < 1 || serialNumbers.Length > 255)
             return;
 
         message.Add((Byte)serialNumbers.Length);

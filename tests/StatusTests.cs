@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
 using CalvaRa.Properties;
@@ -146,6 +147,37 @@ public class StatusTests
             TestSupport.PumpUntil(() => status.Lines.Length == 4);
             Assert.InRange(watch.ElapsedMilliseconds, 1900, 3000);
             Assert.Equal(new[] { Line(WindowMessenger.MessageKind.CmdUpdateAll, new byte[] { 2, 7, 8, 9, 0, 0 }), Line(WindowMessenger.MessageKind.CmdUpdateAll, new byte[] { 2, 10, 11, 0, 0 }) }, status.Lines.Skip(2));
+
+            // 256 buffers go out as 255 and then 1.
+            Assert.True(messenger.EnqueueRange(Enumerable.Repeat(new byte[] { 1 }, 256).ToList()));
+            TestSupport.PumpUntil(() => status.Lines.Length == 6);
+            Assert.Equal(new[] { Line(WindowMessenger.MessageKind.CmdUpdateAll, new byte[] { 255 }.Concat(Enumerable.Repeat((byte)1, 255)).Concat(new byte[] { 0, 0 })), Line(WindowMessenger.MessageKind.CmdUpdateAll, new byte[] { 1, 1, 0, 0 }) }, status.Lines.Skip(4));
+
+            // A buffer enqueued while the worker ends its run, after it found the queue empty, is sent.
+            TestSupport.PumpUntil(() => !TestSupport.Get<bool>(messenger, "workerRunning"));
+            object queueLock = TestSupport.Get<object>(messenger, "queueLock");
+            DebugOut.GenericStringDelegate hold = null;
+            hold = (category, line) =>
+            {
+                DebugOut.DebugStringOut -= hold;
+                ManualResetEvent held = new ManualResetEvent(false);
+                new Thread(() =>
+                {
+                    lock (queueLock)
+                    {
+                        held.Set();
+                        Thread.Sleep(500);
+                        messenger.Enqueue(new byte[] { 12 });
+                    }
+                }).Start();
+                held.WaitOne();
+            };
+            DebugOut.AddDebugFilter("843927004", true);
+            DebugOut.DebugStringOut += hold;
+            Assert.True(messenger.Enqueue(new byte[] { 13 }));
+            TestSupport.PumpUntil(() => status.Lines.Length == 8, 10000);
+            DebugOut.AddDebugFilter("843927004", false);
+            Assert.Equal(Line(WindowMessenger.MessageKind.CmdUpdateAll, new byte[] { 1, 12, 0, 0 }), status.Lines[7]);
         }
     }
 
