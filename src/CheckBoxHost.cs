@@ -12,64 +12,59 @@ public sealed class CheckBoxHost : ToolStripControlHost
     /// </summary>
     CheckBox stopOnFull = new CheckBox(), startInProject = new CheckBox();
 
-    event System.EventHandler OptionsChanged;
-    event System.EventHandler OkClick;
+    event System.EventHandler FirstClick;
+    event System.EventHandler SecondClick;
 
     public CheckBoxHost()
         : base(new System.Windows.Forms.FlowLayoutPanel())
     {
         panel = (System.Windows.Forms.FlowLayoutPanel)Control;
         panel.FlowDirection = System.Windows.Forms.FlowDirection.TopDown;
-        System.Windows.Forms.Padding no = new Padding() { All = 0 };
-        int w = 110;
-        int min = 110;
+        System.Windows.Forms.Padding noPadding = new Padding() { All = 0 };
 
-        panel.Width = min;
-        stopOnFull.Width = min;
-        startInProject.Width = w;
+        panel.Width = 110;
+        stopOnFull.Width = 110;
+        startInProject.Width = 110;
         stopOnFull.Font = startInProject.Font = new System.Drawing.Font("Segoe UI", 8.25F);
         stopOnFull.Height = startInProject.Height = 17;
-        stopOnFull.Margin = startInProject.Margin = no;
-        stopOnFull.Padding = startInProject.Padding = no;
+        stopOnFull.Margin = startInProject.Margin = noPadding;
+        stopOnFull.Padding = startInProject.Padding = noPadding;
         stopOnFull.Checked = startInProject.Checked = true;
         stopOnFull.Text = "Stop On Full";
         startInProject.Text = "Start In Project";
 
-        panel.Margin = no;
-        no = new Padding { Left = 5, Right = 5 };
-        panel.Padding = no;
+        panel.Margin = noPadding;
+        panel.Padding = new Padding { Left = 5, Right = 5 };
 
         panel.BackColor = System.Drawing.Color.Transparent;
         panel.Controls.Add(stopOnFull);
         panel.Controls.Add(startInProject);
 
-        stopOnFull.MouseHover += StopOnFull_MouseHover;
+        stopOnFull.MouseHover += CheckBox_MouseHover;
         stopOnFull.Click += StopOnFull_Click;
         // Both boxes forward hover to the host item's own MouseHover.
-        startInProject.MouseHover += StopOnFull_MouseHover;
+        startInProject.MouseHover += CheckBox_MouseHover;
         startInProject.Click += StartInProject_Click;
     }
 
-    public void AddHoverHandler(System.EventHandler handler)
+    public void AddFirstClickHandler(System.EventHandler handler)
     {
-        // Despite the name, this subscribes to the event raised when Stop On Full is clicked.
-        OptionsChanged += handler;
+        FirstClick += handler;
     }
 
-    public void RemoveHoverHandler(System.EventHandler handler)
+    public void RemoveFirstClickHandler(System.EventHandler handler)
     {
-        OptionsChanged -= handler;
+        FirstClick -= handler;
     }
 
-    public void AddClickHandler(System.EventHandler handler)
+    public void AddSecondClickHandler(System.EventHandler handler)
     {
-        // Subscribes to the event raised when Start In Project is clicked.
-        OkClick += handler;
+        SecondClick += handler;
     }
 
-    public void RemoveClickHandler(System.EventHandler handler)
+    public void RemoveSecondClickHandler(System.EventHandler handler)
     {
-        OkClick -= handler;
+        SecondClick -= handler;
     }
 
     public bool IsFirstChecked()
@@ -99,7 +94,7 @@ public sealed class CheckBoxHost : ToolStripControlHost
         // Unchecking this box when the other is clear re-checks Stop On Full, so both are never
         // clear together.
         if (!stopOnFull.Checked && !startInProject.Checked) { stopOnFull.Checked = true; }
-        CancelButton_Click(sender, e);
+        OnSecondClick(sender, e);
     }
 
 
@@ -107,22 +102,22 @@ public sealed class CheckBoxHost : ToolStripControlHost
     {
         // Mirror rule: clearing both re-checks Start In Project.
         if (!stopOnFull.Checked && !startInProject.Checked) { startInProject.Checked = true; }
-        OkButton_Click(sender, e);
+        OnFirstClick(sender, e);
     }
 
-    private void StopOnFull_MouseHover(object sender, EventArgs e)
+    private void CheckBox_MouseHover(object sender, EventArgs e)
     {
         OnMouseHover(e);
     }
 
-    private void OkButton_Click(object sender, EventArgs e)
+    private void OnFirstClick(object sender, EventArgs e)
     {
-        OptionsChanged?.Invoke(sender, e);
+        FirstClick?.Invoke(sender, e);
     }
 
-    private void CancelButton_Click(object sender, EventArgs e)
+    private void OnSecondClick(object sender, EventArgs e)
     {
-        OkClick?.Invoke(sender, e);
+        SecondClick?.Invoke(sender, e);
     }
 
     #endregion Private Methods

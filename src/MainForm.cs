@@ -970,8 +970,8 @@ public sealed partial class MainForm : Form
         this.searchOptions.Name = ResourceStrings.LookupString(843909643);
         this.searchOptions.SetSecondChecked(true);
         this.searchOptions.Size = new Size(110, 34);
-        this.searchOptions.AddHoverHandler(new EventHandler(this.SearchOptions_Changed));
-        this.searchOptions.AddClickHandler(new EventHandler(this.SearchOptions_Changed));
+        this.searchOptions.AddFirstClickHandler(new EventHandler(this.SearchOptions_Changed));
+        this.searchOptions.AddSecondClickHandler(new EventHandler(this.SearchOptions_Changed));
         //
         // killAllButton
         //
