@@ -28,10 +28,10 @@ public sealed partial class ChoiceDialog
     {
         this.closeButton = new ChoiceButton();
         this.bottomPanel = new System.Windows.Forms.Panel();
-        this.abort = new ChoiceButton();
-        this.retry = new ChoiceButton();
-        this.ignore = new ChoiceButton();
-        this.yes = new ChoiceButton();
+        this.retryButton = new ChoiceButton();
+        this.ignoreButton = new ChoiceButton();
+        this.yesButton = new ChoiceButton();
+        this.noButton = new ChoiceButton();
         this.questionLabel = new System.Windows.Forms.Label();
         this.bottomPanel.SuspendLayout();
         this.SuspendLayout();
@@ -49,10 +49,10 @@ public sealed partial class ChoiceDialog
         // 
         // bottomPanel
         // 
-        this.bottomPanel.Controls.Add(this.abort);
-        this.bottomPanel.Controls.Add(this.retry);
-        this.bottomPanel.Controls.Add(this.ignore);
-        this.bottomPanel.Controls.Add(this.yes);
+        this.bottomPanel.Controls.Add(this.retryButton);
+        this.bottomPanel.Controls.Add(this.ignoreButton);
+        this.bottomPanel.Controls.Add(this.yesButton);
+        this.bottomPanel.Controls.Add(this.noButton);
         this.bottomPanel.Controls.Add(this.closeButton);
         this.bottomPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
         this.bottomPanel.Location = new System.Drawing.Point(0, 96);
@@ -60,49 +60,49 @@ public sealed partial class ChoiceDialog
         this.bottomPanel.Size = new System.Drawing.Size(402, 30);
         this.bottomPanel.TabIndex = 1;
         // 
-        // abort
+        // retryButton
         // 
-        this.abort.Choice = DialogChoice.Retry;
-        this.abort.Location = new System.Drawing.Point(3, 3);
-        this.abort.Name = "abort";
-        this.abort.Size = new System.Drawing.Size(75, 25);
-        this.abort.TabIndex = 0;
-        this.abort.Text = "Retry";
-        this.abort.UseVisualStyleBackColor = true;
-        this.abort.Click += new System.EventHandler(this.choiceButton_Click);
+        this.retryButton.Choice = DialogChoice.Retry;
+        this.retryButton.Location = new System.Drawing.Point(3, 3);
+        this.retryButton.Name = "retryButton";
+        this.retryButton.Size = new System.Drawing.Size(75, 25);
+        this.retryButton.TabIndex = 0;
+        this.retryButton.Text = "Retry";
+        this.retryButton.UseVisualStyleBackColor = true;
+        this.retryButton.Click += new System.EventHandler(this.choiceButton_Click);
         // 
-        // retry
+        // ignoreButton
         // 
-        this.retry.Choice = DialogChoice.Ignore;
-        this.retry.Location = new System.Drawing.Point(80, 3);
-        this.retry.Name = "retry";
-        this.retry.Size = new System.Drawing.Size(75, 25);
-        this.retry.TabIndex = 1;
-        this.retry.Text = "Ignore";
-        this.retry.UseVisualStyleBackColor = true;
-        this.retry.Click += new System.EventHandler(this.choiceButton_Click);
+        this.ignoreButton.Choice = DialogChoice.Ignore;
+        this.ignoreButton.Location = new System.Drawing.Point(80, 3);
+        this.ignoreButton.Name = "ignoreButton";
+        this.ignoreButton.Size = new System.Drawing.Size(75, 25);
+        this.ignoreButton.TabIndex = 1;
+        this.ignoreButton.Text = "Ignore";
+        this.ignoreButton.UseVisualStyleBackColor = true;
+        this.ignoreButton.Click += new System.EventHandler(this.choiceButton_Click);
         // 
-        // ignore
+        // yesButton
         // 
-        this.ignore.Choice = DialogChoice.Yes;
-        this.ignore.Location = new System.Drawing.Point(164, 3);
-        this.ignore.Name = "ignore";
-        this.ignore.Size = new System.Drawing.Size(75, 25);
-        this.ignore.TabIndex = 2;
-        this.ignore.Text = "Yes";
-        this.ignore.UseVisualStyleBackColor = true;
-        this.ignore.Click += new System.EventHandler(this.choiceButton_Click);
+        this.yesButton.Choice = DialogChoice.Yes;
+        this.yesButton.Location = new System.Drawing.Point(164, 3);
+        this.yesButton.Name = "yesButton";
+        this.yesButton.Size = new System.Drawing.Size(75, 25);
+        this.yesButton.TabIndex = 2;
+        this.yesButton.Text = "Yes";
+        this.yesButton.UseVisualStyleBackColor = true;
+        this.yesButton.Click += new System.EventHandler(this.choiceButton_Click);
         // 
-        // yes
+        // noButton
         // 
-        this.yes.Choice = DialogChoice.No;
-        this.yes.Location = new System.Drawing.Point(241, 3);
-        this.yes.Name = "yes";
-        this.yes.Size = new System.Drawing.Size(75, 25);
-        this.yes.TabIndex = 3;
-        this.yes.Text = "No";
-        this.yes.UseVisualStyleBackColor = true;
-        this.yes.Click += new System.EventHandler(this.choiceButton_Click);
+        this.noButton.Choice = DialogChoice.No;
+        this.noButton.Location = new System.Drawing.Point(241, 3);
+        this.noButton.Name = "noButton";
+        this.noButton.Size = new System.Drawing.Size(75, 25);
+        this.noButton.TabIndex = 3;
+        this.noButton.Text = "No";
+        this.noButton.UseVisualStyleBackColor = true;
+        this.noButton.Click += new System.EventHandler(this.choiceButton_Click);
         // 
         // questionLabel
         // 
@@ -113,7 +113,7 @@ public sealed partial class ChoiceDialog
         // 
         // ChoiceDialog
         // 
-        this.AcceptButton = this.abort;
+        this.AcceptButton = this.retryButton;
         this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.CancelButton = this.closeButton;
@@ -122,7 +122,7 @@ public sealed partial class ChoiceDialog
         this.Controls.Add(this.questionLabel);
         this.Controls.Add(this.bottomPanel);
         this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-        this.Name = "t";
+        this.Name = "ChoiceDialog";
         this.ShowInTaskbar = false;
         this.Text = "CalvaRa Software";
         this.bottomPanel.ResumeLayout(false);
@@ -133,10 +133,10 @@ public sealed partial class ChoiceDialog
 
     private ChoiceButton closeButton;
     private System.Windows.Forms.Panel bottomPanel;
-    private ChoiceButton abort;
-    private ChoiceButton retry;
-    private ChoiceButton ignore;
-    private ChoiceButton yes;
+    private ChoiceButton retryButton;
+    private ChoiceButton ignoreButton;
+    private ChoiceButton yesButton;
+    private ChoiceButton noButton;
     public DialogChoice Result;
     private System.Windows.Forms.Label questionLabel;
 }

@@ -95,11 +95,11 @@ public class LoggerTests
             TestSupport.PumpUntil(() => main.Device("100103").IsMine && main.Device("100105").IsMine);
 
             main.Select("100104", "100107");
-            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("retry"));
+            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("ignoreButton"));
             TestSupport.Pump(500);
             Assert.False(main.Device("100104").IsMine || main.Device("100107").IsMine);
 
-            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("abort"));
+            TestSupport.Answering(() => Item(main, "claimButton").PerformClick(), TestSupport.Click("retryButton"));
             TestSupport.PumpUntil(() => main.Device("100104").IsMine && main.Device("100107").IsMine);
         }
     }
