@@ -56,7 +56,7 @@ public sealed class NetworkDiagnosticsForm : Form
     private ToolStripMenuItem pingToolStripMenuItem;
     private Button btnTreeScan2;
     private Button button1;
-    private ToolStripMenuItem sendMessageToolStripMenuItem1;
+    private ToolStripMenuItem sht1xTempHumidToolStripMenuItem;
 
     #endregion
 
@@ -130,7 +130,7 @@ public sealed class NetworkDiagnosticsForm : Form
         }
     }
 
-    private void tabControl_SelectedIndexChanged(object sender, EventArgs e)
+    private void cbComPort_SelectedIndexChanged(object sender, EventArgs e)
     {
         if (SelectedManager != null)
         {
@@ -160,9 +160,7 @@ public sealed class NetworkDiagnosticsForm : Form
         // Invoke blocks the calling thread until the UI thread has run the delegate.
         if (this.InvokeRequired)
         {
-            MethodInvoker method = null;
-            method = delegate { WillowTag_PacketReceivedEvent(sender, e); };
-            this.Invoke(method);
+            this.Invoke(new MethodInvoker(delegate { WillowTag_PacketReceivedEvent(sender, e); }));
         }
     }
 
@@ -215,7 +213,7 @@ public sealed class NetworkDiagnosticsForm : Form
         if (!tabControl.TabPages.Contains(SpecificBeaconTab))
             tabControl.TabPages.Add(SpecificBeaconTab);
 
-        etShow(beaconItem);
+        ShowRoutes(beaconItem);
     }
 
 
@@ -240,9 +238,7 @@ public sealed class NetworkDiagnosticsForm : Form
       {
           if (this.InvokeRequired)
           {
-              MethodInvoker method = null;
-              method = delegate { Ping_Completed(sender, e); };
-              this.Invoke(method);
+              this.Invoke(new MethodInvoker(delegate { Ping_Completed(sender, e); }));
               return;
           }
 
@@ -295,12 +291,12 @@ public sealed class NetworkDiagnosticsForm : Form
         }
     }
 
-    private void btnTest_Click(object sender, System.EventArgs e)
+    private void btnGetNetworkBeacons_Click(object sender, System.EventArgs e)
     {
         this.dgvBeaconList.Refresh();
     }
 
-    private void sendMessageToolStripMenuItem1_Click(object sender, EventArgs e)
+    private void pingDevicesToolStripMenuItem_Click(object sender, EventArgs e)
     {
         foreach (DataGridViewRow row in dgvBeaconList.SelectedRows)
         {
@@ -312,7 +308,7 @@ public sealed class NetworkDiagnosticsForm : Form
         }
     }
 
-    private void traceRouteToolStripMenuItem1_Click(object sender, EventArgs e)
+    private void traceRouteToolStripMenuItem_Click(object sender, EventArgs e)
     {
         foreach (DataGridViewRow row in dgvBeaconList.SelectedRows)
         {
@@ -329,9 +325,7 @@ public sealed class NetworkDiagnosticsForm : Form
     {
         if (this.InvokeRequired)
         {
-            MethodInvoker method = null;
-            method = delegate { TraceRoute_Completed(sender, e); };
-            this.Invoke(method);
+            this.Invoke(new MethodInvoker(delegate { TraceRoute_Completed(sender, e); }));
             return;
         }
 
@@ -385,14 +379,14 @@ public sealed class NetworkDiagnosticsForm : Form
                 continue;
 
             List<byte> buffer = new List<byte>();
-            buffer.Add((byte)0);
+            buffer.Add(0);
             buffer.Add(117);
 
-            SelectedManager.SendMessageByShortAddress(bcn.Address, buffer.ToArray());
+            SelectedManager.SendMessageByShortAddress(bcn.Address, buffer);
         }
     }
 
-    private void getRoutingTableToolStripMenuItem_Click(object sender, EventArgs e)
+    private void btnGetRREP_Click(object sender, EventArgs e)
     {
         foreach (DataGridViewRow row in dgvBeaconList.SelectedRows)
         {
@@ -411,9 +405,7 @@ public sealed class NetworkDiagnosticsForm : Form
     {
         if (this.InvokeRequired)
         {
-            MethodInvoker method = null;
-            method = delegate { GetRoute_Completed(sender, e); };
-            this.Invoke(method);
+            this.Invoke(new MethodInvoker(delegate { GetRoute_Completed(sender, e); }));
             return;
         }
 
@@ -422,10 +414,10 @@ public sealed class NetworkDiagnosticsForm : Form
         if (dgvBeaconList.SelectedRows.Count != 1)
             return;
         RFC1000Beacon beacon = dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon;
-        etShow(beacon);
+        ShowRoutes(beacon);
     }
 
-    private void etShow(RFC1000Beacon beacon)
+    private void ShowRoutes(RFC1000Beacon beacon)
     {
         String hops = String.Empty;
 
@@ -459,7 +451,7 @@ public sealed class NetworkDiagnosticsForm : Form
             if (bcn == null)
                 continue;
 
-            BootloaderRFC1000 bootloader = new BootloaderRFC1000((CommStream)null);
+            BootloaderRFC1000 bootloader = new BootloaderRFC1000(null);
 
             OpenFileDialog openFileDialog = new OpenFileDialog();
             // Cancelling the file dialog returns from the whole handler, so any remaining selected
@@ -478,9 +470,7 @@ public sealed class NetworkDiagnosticsForm : Form
     {
         if (this.InvokeRequired)
         {
-            MethodInvoker method = null;
-            method = delegate { Bootloader_Completed(sender, e); };
-            this.Invoke(method);
+            this.Invoke(new MethodInvoker(delegate { Bootloader_Completed(sender, e); }));
             return;
         }
 
@@ -498,11 +488,10 @@ public sealed class NetworkDiagnosticsForm : Form
 
     private void btnBroadcastKillCommand_Click(object sender, EventArgs e)
     {
-        byte[] bcmd = null;
-        SelectedManager.SendMessageByBroadcast(bcmd = new byte[2] { 18, (byte)'N' });
+        SelectedManager.SendMessageByBroadcast(new byte[2] { 18, (byte)'N' });
     }
 
-    private void bootloadAllBeaconStubsButton_Click(object sender, EventArgs e)
+    private void dataCollectionTypeToolStripMenuItem_Click(object sender, EventArgs e)
     {
         if (dgvBeaconList.SelectedRows.Count > 1)
         {
@@ -572,7 +561,7 @@ public sealed class NetworkDiagnosticsForm : Form
 
                 // The retry ratio divides by tx.Packets as doubles, so zero packets gives NaN or
                 // infinity rather than an exception.
-                DisplayOutputString(string.Format(ResourceStrings.LookupString(843915390), min, max, average, deviation, tx.Packets, tx.Retries, (double)tx.Retries / (double)tx.Packets));
+                DisplayOutputString(string.Format(ResourceStrings.LookupString(843915390), min, max, average, deviation, tx.Packets, tx.Retries, (double)tx.Retries / tx.Packets));
                 return;
             }
 
@@ -587,11 +576,9 @@ public sealed class NetworkDiagnosticsForm : Form
     {
         if (this.InvokeRequired)
         {
-            MethodInvoker method = null;
-            method = delegate { rx_Completed(sender, e); };
             // BeginInvoke is used here, unlike the other completion handlers, so the receiving
             // thread is not held while the save dialog is open.
-            this.BeginInvoke(method);
+            this.BeginInvoke(new MethodInvoker(delegate { rx_Completed(sender, e); }));
             return;
         }
 
@@ -617,7 +604,7 @@ public sealed class NetworkDiagnosticsForm : Form
         }
     }
 
-    private void dataCollectionTypeButton_Click(object sender, EventArgs e)
+    private void sht1xModuleToolStripMenuItem_Click(object sender, EventArgs e)
     {
         if (dgvBeaconList.SelectedRows.Count > 1)
         {
@@ -626,22 +613,22 @@ public sealed class NetworkDiagnosticsForm : Form
         }
 
         List<byte> buffer = new List<byte>();
-        buffer.Add((byte)18);
-        buffer.Add((byte)49);
+        buffer.Add(18);
+        buffer.Add(49);
         buffer.AddRange(SelectedManager.MyAddress.LongAddressBytes);
         buffer.Add(0);
 
         SelectedManager.SendMessageByShortAddress((dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon).Address, buffer);
     }
 
-    private void dgvBeaconList_Resize(object sender, EventArgs e)
+    private void tabControl_SizeChanged(object sender, EventArgs e)
     {
         // This keeps the grid 8 pixels narrower than the tab control whenever the control changes
         // size.
         this.dgvBeaconList.Width = this.tabControl.Width - 8;
     }
 
-    private void sendMessageToolStripMenuItem_Click_1(object sender, EventArgs e)
+    private void btnTimestamp_Click(object sender, EventArgs e)
     {
         this.SelectedManager.DebugText = txtTimestamp.Text;
         string path = Path.Combine(Path.GetDirectoryName(Logger.GetFilePath()), "DEBUGINFO.txt");
@@ -652,12 +639,12 @@ public sealed class NetworkDiagnosticsForm : Form
         this.SelectedManager.SendMessageByBroadcast(new byte[] { 18, (byte)'I' });
     }
 
-    private void btnTreeScanReset_Click(object sender, EventArgs e)
+    private void btnClearRoutes_Click(object sender, EventArgs e)
     {
         this.SelectedManager.ResetRoutes();
     }
 
-    private void resetNetworkBeaconToolStripMenuItem_Click(object sender, EventArgs e)
+    private void btnReset_Click(object sender, EventArgs e)
     {
         this.SelectedManager.SendMessageByBroadcast(new byte[] { 18, (byte)'N' });
     }
@@ -666,7 +653,7 @@ public sealed class NetworkDiagnosticsForm : Form
     {
         byte[] buffer = new byte[] { 0, 120, 30 };
 
-        this.SelectedManager.SendMessageByShortAddress((dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon).Address, buffer.ToArray());
+        this.SelectedManager.SendMessageByShortAddress((dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon).Address, buffer);
     }
 
     /// <summary>
@@ -721,7 +708,7 @@ public sealed class NetworkDiagnosticsForm : Form
         // The local node is never traced or pinged.
         if (bcn.Address != manager.MyAddress)
         {
-            BeaconStats info = GetMiWiInfo(bcn);
+            BeaconStats info = GetBeaconStats(bcn);
 
             // A beacon that already has recorded hops is skipped.
             if (info.HasResults)
@@ -785,7 +772,7 @@ public sealed class NetworkDiagnosticsForm : Form
 
     void DiscoverLQIsForBeacon(RFC1000Beacon bcn, MiWiManager manager)
     {
-        BeaconStats info = GetMiWiInfo(bcn);
+        BeaconStats info = GetBeaconStats(bcn);
 
         // IsPinged keeps a node that appears as a hop on several routes from being pinged again.
         if (info.IsPinged)
@@ -814,7 +801,7 @@ public sealed class NetworkDiagnosticsForm : Form
     /// This returns the stats entry for a beacon, creating and storing an empty one on first use,
     /// so callers never get null.
     /// </summary>
-    BeaconStats GetMiWiInfo(RFC1000Beacon bcn)
+    BeaconStats GetBeaconStats(RFC1000Beacon bcn)
     {
         BeaconStats info;
         m_TreeAddressInfoDict.TryGetValue(bcn, out info);
@@ -828,7 +815,7 @@ public sealed class NetworkDiagnosticsForm : Form
         return info;
     }
 
-    private void btnTreeScan_Click(object sender, EventArgs e)
+    private void pingToolStripMenuItem_Click(object sender, EventArgs e)
     {
         MultiPinger ping = new MultiPinger((dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon).Address, SelectedManager, new EventHandler(MultiPing_Completed), 2000);
         ping.Start();
@@ -850,7 +837,7 @@ public sealed class NetworkDiagnosticsForm : Form
 
     }
 
-    private void sendMessageToolStripMenuItem2_Click(object sender, EventArgs e)
+    private void sht1xTempHumidToolStripMenuItem_Click(object sender, EventArgs e)
     {
         this.SelectedManager.SendMessageByShortAddress((dgvBeaconList.SelectedRows[0].DataBoundItem as RFC1000Beacon).Address,
             new byte[] { 0, (byte)'{' });
@@ -911,7 +898,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.btnReset = new System.Windows.Forms.Button();
         this.btnTreeScan2 = new System.Windows.Forms.Button();
         this.button1 = new System.Windows.Forms.Button();
-        this.sendMessageToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+        this.sht1xTempHumidToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
         this.contextMenuStrip1.SuspendLayout();
         this.groupBox1.SuspendLayout();
         this.groupBox2.SuspendLayout();
@@ -929,7 +916,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.cbComPort.Name = "cbComPort";
         this.cbComPort.Size = new System.Drawing.Size(273, 21);
         this.cbComPort.TabIndex = 0;
-        this.cbComPort.SelectedIndexChanged += new System.EventHandler(this.tabControl_SelectedIndexChanged);
+        this.cbComPort.SelectedIndexChanged += new System.EventHandler(this.cbComPort_SelectedIndexChanged);
         // 
         // label6
         // 
@@ -956,7 +943,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.sht1xModuleToolStripMenuItem,
         this.killToolStripMenuItem,
         this.pingToolStripMenuItem,
-        this.sendMessageToolStripMenuItem1});
+        this.sht1xTempHumidToolStripMenuItem});
         this.contextMenuStrip1.Name = "contextMenuStrip1";
         this.contextMenuStrip1.Size = new System.Drawing.Size(188, 334);
         // 
@@ -986,7 +973,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.pingDevicesToolStripMenuItem.Name = "pingDevicesToolStripMenuItem";
         this.pingDevicesToolStripMenuItem.Size = new System.Drawing.Size(163, 22);
         this.pingDevicesToolStripMenuItem.Text = "Ping Devices";
-        this.pingDevicesToolStripMenuItem.Click += new System.EventHandler(this.sendMessageToolStripMenuItem1_Click);
+        this.pingDevicesToolStripMenuItem.Click += new System.EventHandler(this.pingDevicesToolStripMenuItem_Click);
         // 
         // pingRFC1000DevicesToolStripMenuItem
         // 
@@ -1000,7 +987,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.traceRouteToolStripMenuItem.Name = "traceRouteToolStripMenuItem";
         this.traceRouteToolStripMenuItem.Size = new System.Drawing.Size(163, 22);
         this.traceRouteToolStripMenuItem.Text = "Trace Route";
-        this.traceRouteToolStripMenuItem.Click += new System.EventHandler(this.traceRouteToolStripMenuItem1_Click);
+        this.traceRouteToolStripMenuItem.Click += new System.EventHandler(this.traceRouteToolStripMenuItem_Click);
         // 
         // sendMessageToolStripMenuItem
         // 
@@ -1028,14 +1015,14 @@ public sealed class NetworkDiagnosticsForm : Form
         this.dataCollectionTypeToolStripMenuItem.Name = "dataCollectionTypeToolStripMenuItem";
         this.dataCollectionTypeToolStripMenuItem.Size = new System.Drawing.Size(163, 22);
         this.dataCollectionTypeToolStripMenuItem.Text = "Data Collection Type";
-        this.dataCollectionTypeToolStripMenuItem.Click += new System.EventHandler(this.bootloadAllBeaconStubsButton_Click);
+        this.dataCollectionTypeToolStripMenuItem.Click += new System.EventHandler(this.dataCollectionTypeToolStripMenuItem_Click);
         // 
         // sht1xModuleToolStripMenuItem
         // 
         this.sht1xModuleToolStripMenuItem.Name = "sht1xModuleToolStripMenuItem";
         this.sht1xModuleToolStripMenuItem.Size = new System.Drawing.Size(163, 22);
         this.sht1xModuleToolStripMenuItem.Text = "SHT1x Module";
-        this.sht1xModuleToolStripMenuItem.Click += new System.EventHandler(this.dataCollectionTypeButton_Click);
+        this.sht1xModuleToolStripMenuItem.Click += new System.EventHandler(this.sht1xModuleToolStripMenuItem_Click);
         // 
         // killToolStripMenuItem
         // 
@@ -1049,7 +1036,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.pingToolStripMenuItem.Name = "pingToolStripMenuItem";
         this.pingToolStripMenuItem.Size = new System.Drawing.Size(163, 22);
         this.pingToolStripMenuItem.Text = "Device Test";
-        this.pingToolStripMenuItem.Click += new System.EventHandler(this.btnTreeScan_Click);
+        this.pingToolStripMenuItem.Click += new System.EventHandler(this.pingToolStripMenuItem_Click);
         // 
         // btnGetNetworkBeacons
         // 
@@ -1059,7 +1046,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.btnGetNetworkBeacons.TabIndex = 3;
         this.btnGetNetworkBeacons.Text = "Get Beacons";
         this.btnGetNetworkBeacons.UseVisualStyleBackColor = true;
-        this.btnGetNetworkBeacons.Click += new System.EventHandler(this.btnTest_Click);
+        this.btnGetNetworkBeacons.Click += new System.EventHandler(this.btnGetNetworkBeacons_Click);
         // 
         // cbNetworkBeaconsAutoSize
         // 
@@ -1131,7 +1118,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.tabControl.SelectedIndex = 0;
         this.tabControl.Size = new System.Drawing.Size(972, 250);
         this.tabControl.TabIndex = 8;
-        this.tabControl.SizeChanged += new System.EventHandler(this.dgvBeaconList_Resize);
+        this.tabControl.SizeChanged += new System.EventHandler(this.tabControl_SizeChanged);
         // 
         // networkBeaconsTab
         // 
@@ -1199,7 +1186,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.btnGetRREP.TabIndex = 9;
         this.btnGetRREP.Text = "Get RREPs";
         this.btnGetRREP.UseVisualStyleBackColor = true;
-        this.btnGetRREP.Click += new System.EventHandler(this.getRoutingTableToolStripMenuItem_Click);
+        this.btnGetRREP.Click += new System.EventHandler(this.btnGetRREP_Click);
         // 
         // btnTimestamp
         // 
@@ -1209,7 +1196,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.btnTimestamp.TabIndex = 10;
         this.btnTimestamp.Text = "Timestamp";
         this.btnTimestamp.UseVisualStyleBackColor = true;
-        this.btnTimestamp.Click += new System.EventHandler(this.sendMessageToolStripMenuItem_Click_1);
+        this.btnTimestamp.Click += new System.EventHandler(this.btnTimestamp_Click);
         // 
         // txtTimestamp
         // 
@@ -1226,7 +1213,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.btnClearRoutes.TabIndex = 12;
         this.btnClearRoutes.Text = "Presenter Mode";
         this.btnClearRoutes.UseVisualStyleBackColor = true;
-        this.btnClearRoutes.Click += new System.EventHandler(this.btnTreeScanReset_Click);
+        this.btnClearRoutes.Click += new System.EventHandler(this.btnClearRoutes_Click);
         // 
         // btnReset
         // 
@@ -1236,7 +1223,7 @@ public sealed class NetworkDiagnosticsForm : Form
         this.btnReset.TabIndex = 13;
         this.btnReset.Text = "Reset Connected Beacon";
         this.btnReset.UseVisualStyleBackColor = true;
-        this.btnReset.Click += new System.EventHandler(this.resetNetworkBeaconToolStripMenuItem_Click);
+        this.btnReset.Click += new System.EventHandler(this.btnReset_Click);
         // 
         // btnTreeScan2
         // 
@@ -1258,12 +1245,12 @@ public sealed class NetworkDiagnosticsForm : Form
         this.button1.UseVisualStyleBackColor = true;
         this.button1.Click += new System.EventHandler(this.button1_Click);
         // 
-        // sendMessageToolStripMenuItem1
+        // sht1xTempHumidToolStripMenuItem
         // 
-        this.sendMessageToolStripMenuItem1.Name = "sendMessageToolStripMenuItem1";
-        this.sendMessageToolStripMenuItem1.Size = new System.Drawing.Size(187, 22);
-        this.sendMessageToolStripMenuItem1.Text = "SHT1x Temp Humid";
-        this.sendMessageToolStripMenuItem1.Click += new System.EventHandler(this.sendMessageToolStripMenuItem2_Click);
+        this.sht1xTempHumidToolStripMenuItem.Name = "sht1xTempHumidToolStripMenuItem";
+        this.sht1xTempHumidToolStripMenuItem.Size = new System.Drawing.Size(187, 22);
+        this.sht1xTempHumidToolStripMenuItem.Text = "SHT1x Temp Humid";
+        this.sht1xTempHumidToolStripMenuItem.Click += new System.EventHandler(this.sht1xTempHumidToolStripMenuItem_Click);
         // 
         // NetworkDiagnosticsForm
         // 

@@ -127,7 +127,7 @@ public class ToolsTests
             Reports("TX kill to 0x0100", () => item("kill"));
             Reports("TX message to 0x0100: 00 78 1E", () => item("killToolStripMenuItem"));
             Reports("TX beacon request to 0x0100", () => item("pingDevicesToolStripMenuItem"));
-            Reports("TX message to 0x0100: 00 7B", () => item("sendMessageToolStripMenuItem1"));
+            Reports("TX message to 0x0100: 00 7B", () => item("sht1xTempHumidToolStripMenuItem"));
             Reports("TX message to 0x0100: 12 31 02 00 00 00 00 00 10 01 00", () => item("sht1xModuleToolStripMenuItem"));
             output.Clear();
             Reports("Ping to 0x0100 (PAN 0x1234) succeeded.", () => item("pingRFC1000DevicesToolStripMenuItem"));
