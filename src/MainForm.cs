@@ -1908,7 +1908,7 @@ public sealed partial class MainForm : Form
     {
         if (e is MiWiRealTimeReadingsRetrievedEventArgs)
         {
-            MiWiRealTimeReadingsRetrievedEventArgs e1 = e as MiWiRealTimeReadingsRetrievedEventArgs;
+            MiWiRealTimeReadingsRetrievedEventArgs miwiArgs = e as MiWiRealTimeReadingsRetrievedEventArgs;
             if (DeviceAliasStore.GetAliases().FirstOrDefault(key => key.SerialNumber == (sender as Device).SerialNumber) != null)
             {
                 DeviceAlias alias = AliasSyncWorker.GetAliases().FirstOrDefault(key => key.SerialNumber == (sender as Device).SerialNumber);
@@ -1922,19 +1922,19 @@ public sealed partial class MainForm : Form
                         {
                             // ReadingConsumed is OR-ed so a reading stays consumed once any writer
                             // accepts it.
-                            e1.ReadingConsumed |= AliasSyncWorker.WriteData(alias.Alias, rdng.ChannelValues.Select(value => value.Value).Cast<double?>().ToArray(), OPCQuality.SensorFailure, rdng.TimeStamp);
+                            miwiArgs.ReadingConsumed |= AliasSyncWorker.WriteData(alias.Alias, rdng.ChannelValues.Select(value => value.Value).Cast<double?>().ToArray(), OPCQuality.SensorFailure, rdng.TimeStamp);
                         }
                         else
                         {
                             double?[] readings = RescaleReadings(sender as Device, rdng);
-                            e1.ReadingConsumed |= AliasSyncWorker.WriteData(alias.Alias, readings, OPCQuality.Good, rdng.TimeStamp);
+                            miwiArgs.ReadingConsumed |= AliasSyncWorker.WriteData(alias.Alias, readings, OPCQuality.Good, rdng.TimeStamp);
                         }
                     }
                 }
             }
 
-            if (e1.LegacyData != null)
-                e1.ReadingConsumed |= WriteLegacyDebug(e1.LegacyData);
+            if (miwiArgs.LegacyData != null)
+                miwiArgs.ReadingConsumed |= WriteLegacyDebug(miwiArgs.LegacyData);
         }
     }
 
@@ -2445,13 +2445,13 @@ public sealed partial class MainForm : Form
         MiWiDevice device = (MiWiDevice)deviceDataGridView.Rows[e.RowIndex].DataBoundItem;
         // The row is read-only again until the next double click on a ready logger.
         deviceDataGridView.Rows[e.RowIndex].ReadOnly = true;
-        string ebay = this.deviceDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].EditedFormattedValue.ToString();
+        string newId = this.deviceDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].EditedFormattedValue.ToString();
         // An empty edit returns before notifications are switched back on. CellValidating already
         // cancels empty values.
-        if (string.IsNullOrEmpty(ebay))
+        if (string.IsNullOrEmpty(newId))
             return;
 
-        device.UpdateDeviceID(this.deviceDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].EditedFormattedValue.ToString());
+        device.UpdateDeviceID(newId);
 
         this.bindingSource.RaiseListChangedEvents = true;
     }
@@ -2860,12 +2860,8 @@ public sealed partial class MainForm : Form
     /// </summary>
     void KeepDevice_Click(object sender, EventArgs e)
     {
-        MiWiDevice[] selected = { (MiWiDevice)this.contextKeepDevice.Tag };
         lock (this.missingDevices)
-        {
-            if (selected.Length == 1)
-                this.missingDevices.Remove(selected[0]);
-        }
+            this.missingDevices.Remove((MiWiDevice)this.contextKeepDevice.Tag);
     }
 
     void ClearOffline_Click(object sender, EventArgs e)

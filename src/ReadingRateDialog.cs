@@ -284,7 +284,7 @@ public sealed class ReadingRateDialog : Form
         else { pct = Properties.Settings.Default.UpdateRatePercentOptions; }
         // Without an override the saved options percentage is used, not the slider value, and
         // the saved start percentage is kept.
-        start = GetOpt((int)((VelleNix.Device.ReadingRateInfo)cmbReadingRate.SelectedItem).Seconds, pct);
+        start = GetStartRate((int)((VelleNix.Device.ReadingRateInfo)cmbReadingRate.SelectedItem).Seconds, pct);
 
         DebugOut.WriteLine(string.Format("Devices: {0}, ReadingRate: {1}, StartRate: {2}", _devices.Count, _rateSeconds, start));
 
@@ -300,10 +300,10 @@ public sealed class ReadingRateDialog : Form
         dev.IsWrapEnabled = true;
 
         // Start realtime
-        foreach (var dvs in _devices)
+        foreach (var device in _devices)
         {
             // Busy devices are skipped, not waited for, so they keep their current settings.
-            if (!dvs.IsBusy) { dvs.StartRealtime(dev, false); }
+            if (!device.IsBusy) { device.StartRealtime(dev, false); }
         }
 
         DialogResult = DialogResult.OK;
@@ -316,13 +316,13 @@ public sealed class ReadingRateDialog : Form
     /// <param name="rateSec">Actual reading rate value.</param>
     /// <param name="pct">Precentage on the scale, defaulting to 50%</param>
     /// <returns>Updated reading rate.</returns>
-    private ushort GetOpt(double rateSec, double pct)
+    private ushort GetStartRate(double rateSec, double pct)
     {
         double ret = 0;
         pct = ((pct / 50d) - 1);
-        double and = (rateSec * .28) + 13.6;
-        if (pct > 0) { ret = and + ((60 - and) * pct); }
-        else { ret = and + ((and - 10) * pct); }
+        double midpoint = (rateSec * .28) + 13.6;
+        if (pct > 0) { ret = midpoint + ((60 - midpoint) * pct); }
+        else { ret = midpoint + ((midpoint - 10) * pct); }
         // Clamps to 10..60 since a large rateSec puts the midpoint past 60.
         if (ret < (10)) { ret = 10; }
         if (ret > (60)) { ret = 60; }
