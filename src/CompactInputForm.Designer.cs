@@ -11,91 +11,91 @@ public sealed partial class CompactInputForm
     /// </summary>
     private void InitializeComponent()
     {
-        firstLabel = new Label();
-        firstTextBox = new TextBox();
-        secondLabel = new Label();
-        secondTextBox = new TextBox();
-        thirdLabel = new Label();
-        thirdTextBox = new TextBox();
+        oldPasswordLabel = new Label();
+        oldPasswordTextBox = new TextBox();
+        newPasswordLabel = new Label();
+        newPasswordTextBox = new TextBox();
+        confirmPasswordLabel = new Label();
+        confirmPasswordTextBox = new TextBox();
         buttonPanel = new Panel();
-        button1 = new Button();
-        button2 = new Button();
+        okButton = new Button();
+        cancelButton = new Button();
         buttonPanel.SuspendLayout();
         SuspendLayout();
         // 
-        // firstLabel
+        // oldPasswordLabel
         // 
-        firstLabel.AutoSize = true;
-        firstLabel.Location = new Point(12, 9);
-        firstLabel.Text = "Old password:";
+        oldPasswordLabel.AutoSize = true;
+        oldPasswordLabel.Location = new Point(12, 9);
+        oldPasswordLabel.Text = "Old password:";
         // 
-        // firstTextBox
+        // oldPasswordTextBox
         // 
-        firstTextBox.Location = new Point(12, 25);
-        firstTextBox.Size = new Size(260, 20);
-        firstTextBox.TabIndex = 0;
-        firstTextBox.UseSystemPasswordChar = true;
+        oldPasswordTextBox.Location = new Point(12, 25);
+        oldPasswordTextBox.Size = new Size(260, 20);
+        oldPasswordTextBox.TabIndex = 0;
+        oldPasswordTextBox.UseSystemPasswordChar = true;
         // 
-        // secondLabel
+        // newPasswordLabel
         // 
-        secondLabel.AutoSize = true;
-        secondLabel.Location = new Point(12, 62);
-        secondLabel.Text = "New password:";
+        newPasswordLabel.AutoSize = true;
+        newPasswordLabel.Location = new Point(12, 62);
+        newPasswordLabel.Text = "New password:";
         // 
-        // secondTextBox
+        // newPasswordTextBox
         // 
-        secondTextBox.Location = new Point(12, 78);
-        secondTextBox.Size = new Size(260, 20);
-        secondTextBox.TabIndex = 1;
-        secondTextBox.UseSystemPasswordChar = true;
+        newPasswordTextBox.Location = new Point(12, 78);
+        newPasswordTextBox.Size = new Size(260, 20);
+        newPasswordTextBox.TabIndex = 1;
+        newPasswordTextBox.UseSystemPasswordChar = true;
         // 
-        // thirdLabel
+        // confirmPasswordLabel
         // 
-        thirdLabel.AutoSize = true;
-        thirdLabel.Location = new Point(12, 115);
-        thirdLabel.Text = "Confirm new password:";
+        confirmPasswordLabel.AutoSize = true;
+        confirmPasswordLabel.Location = new Point(12, 115);
+        confirmPasswordLabel.Text = "Confirm new password:";
         // 
-        // thirdTextBox
+        // confirmPasswordTextBox
         // 
-        thirdTextBox.Location = new Point(12, 131);
-        thirdTextBox.Size = new Size(260, 20);
-        thirdTextBox.TabIndex = 2;
-        thirdTextBox.UseSystemPasswordChar = true;
+        confirmPasswordTextBox.Location = new Point(12, 131);
+        confirmPasswordTextBox.Size = new Size(260, 20);
+        confirmPasswordTextBox.TabIndex = 2;
+        confirmPasswordTextBox.UseSystemPasswordChar = true;
         // 
         // buttonPanel
         // 
-        buttonPanel.Controls.Add(button1);
-        buttonPanel.Controls.Add(button2);
+        buttonPanel.Controls.Add(okButton);
+        buttonPanel.Controls.Add(cancelButton);
         buttonPanel.Location = new Point(0, 165);
         buttonPanel.Size = new Size(284, 36);
         // 
-        // button1
+        // okButton
         // 
-        button1.Location = new Point(58, 7);
-        button1.Size = new Size(75, 23);
-        button1.TabIndex = 3;
-        button1.Text = "OK";
-        button1.Click += okButton_Click;
+        okButton.Location = new Point(58, 7);
+        okButton.Size = new Size(75, 23);
+        okButton.TabIndex = 3;
+        okButton.Text = "OK";
+        okButton.Click += okButton_Click;
         // 
-        // button2
+        // cancelButton
         // 
-        button2.DialogResult = DialogResult.Cancel;
-        button2.Location = new Point(153, 7);
-        button2.Size = new Size(75, 23);
-        button2.TabIndex = 4;
-        button2.Text = "Cancel";
+        cancelButton.DialogResult = DialogResult.Cancel;
+        cancelButton.Location = new Point(153, 7);
+        cancelButton.Size = new Size(75, 23);
+        cancelButton.TabIndex = 4;
+        cancelButton.Text = "Cancel";
         // 
         // CompactInputForm
         // 
-        AcceptButton = button1;
-        CancelButton = button2;
+        AcceptButton = okButton;
+        CancelButton = cancelButton;
         ClientSize = new Size(284, 201);
-        Controls.Add(firstLabel);
-        Controls.Add(firstTextBox);
-        Controls.Add(secondLabel);
-        Controls.Add(secondTextBox);
-        Controls.Add(thirdLabel);
-        Controls.Add(thirdTextBox);
+        Controls.Add(oldPasswordLabel);
+        Controls.Add(oldPasswordTextBox);
+        Controls.Add(newPasswordLabel);
+        Controls.Add(newPasswordTextBox);
+        Controls.Add(confirmPasswordLabel);
+        Controls.Add(confirmPasswordTextBox);
         Controls.Add(buttonPanel);
         FormBorderStyle = FormBorderStyle.FixedDialog;
         ShowInTaskbar = false;

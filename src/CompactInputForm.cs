@@ -8,14 +8,14 @@ using CalvaRa.Properties;
 public sealed partial class CompactInputForm : Form
 {
     private IContainer components;
-    private Label firstLabel;
-    private Button button1;
-    private TextBox firstTextBox;
-    private Button button2;
-    private Label secondLabel;
-    private TextBox secondTextBox;
-    private Label thirdLabel;
-    private TextBox thirdTextBox;
+    private Label oldPasswordLabel;
+    private Button okButton;
+    private TextBox oldPasswordTextBox;
+    private Button cancelButton;
+    private Label newPasswordLabel;
+    private TextBox newPasswordTextBox;
+    private Label confirmPasswordLabel;
+    private TextBox confirmPasswordTextBox;
     private Panel buttonPanel;
     private bool _confirmed;
     private bool _compact;
@@ -28,15 +28,15 @@ public sealed partial class CompactInputForm : Form
         {
             Height -= 53 - SystemInformation.CaptionHeight;
             buttonPanel.Location = new Point(buttonPanel.Location.X, buttonPanel.Location.Y - 53);
-            firstTextBox.Visible = false;
-            firstLabel.Visible = false;
-            secondLabel.Location = new Point(secondLabel.Location.X, secondLabel.Location.Y - 53);
-            secondTextBox.Location = new Point(secondTextBox.Location.X, secondTextBox.Location.Y - 53);
-            thirdLabel.Location = new Point(thirdLabel.Location.X, thirdLabel.Location.Y - 53);
-            thirdTextBox.Location = new Point(thirdTextBox.Location.X, thirdTextBox.Location.Y - 53);
+            oldPasswordTextBox.Visible = false;
+            oldPasswordLabel.Visible = false;
+            newPasswordLabel.Location = new Point(newPasswordLabel.Location.X, newPasswordLabel.Location.Y - 53);
+            newPasswordTextBox.Location = new Point(newPasswordTextBox.Location.X, newPasswordTextBox.Location.Y - 53);
+            confirmPasswordLabel.Location = new Point(confirmPasswordLabel.Location.X, confirmPasswordLabel.Location.Y - 53);
+            confirmPasswordTextBox.Location = new Point(confirmPasswordTextBox.Location.X, confirmPasswordTextBox.Location.Y - 53);
             Text = ResourceStrings.LookupString(843914129);
-            secondLabel.Text = ResourceStrings.LookupString(843914167);
-            thirdLabel.Text = ResourceStrings.LookupString(843914054);
+            newPasswordLabel.Text = ResourceStrings.LookupString(843914167);
+            confirmPasswordLabel.Text = ResourceStrings.LookupString(843914054);
         }
     }
 
@@ -46,13 +46,13 @@ public sealed partial class CompactInputForm : Form
     private void okButton_Click(object sender, EventArgs e)
     {
         // Entries are trimmed as TextInputDialog trims the password it checks.
-        string password = secondTextBox.Text.Trim();
+        string password = newPasswordTextBox.Text.Trim();
         string message = null;
-        if (!_compact && firstTextBox.Text.Trim().GetMD5Hash() != Settings.Default.AdminPassword)
+        if (!_compact && oldPasswordTextBox.Text.Trim().GetMD5Hash() != Settings.Default.AdminPassword)
             message = "The old password is not correct.";
         else if (password == string.Empty)
             message = "The password cannot be empty.";
-        else if (password != thirdTextBox.Text.Trim())
+        else if (password != confirmPasswordTextBox.Text.Trim())
             message = "The passwords do not match.";
 
         if (message != null)

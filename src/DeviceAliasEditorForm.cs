@@ -11,23 +11,23 @@ public sealed class DeviceAliasEditorForm : Form
 {
     private IContainer components;
     private Panel buttonPanel;
-    private Button button1;
-    private Button button2;
+    private Button okButton;
+    private Button cancelButton;
     private DataGridView aliasGrid;
     private DataGridViewTextBoxColumn aliasColumn1;
     private DataGridViewTextBoxColumn aliasColumn2;
     private DataGridView deviceGrid;
-    private Button button3;
-    private ComboBox comboBox1;
-    private Label label1;
+    private Button addButton;
+    private ComboBox unitComboBox;
+    private Label unitLabel;
     private DataGridViewTextBoxColumn deviceColumn1;
     private DataGridViewTextBoxColumn deviceColumn2;
-    private GroupBox groupBox1;
-    private GroupBox groupBox2;
-    private GroupBox groupBox3;
-    private ListBox listBox1;
-    private Button button4;
-    private Button button5;
+    private GroupBox loggerGroupBox;
+    private GroupBox aliasGroupBox;
+    private GroupBox unitGroupBox;
+    private ListBox channelListBox;
+    private Button renameButton;
+    private Button removeButton;
     private MiWiDevice _selectedDevice;
     private BindingList<DeviceAlias> _aliases;
     private SortableBindingList<MiWiDevice> _devices;
@@ -85,7 +85,7 @@ public sealed class DeviceAliasEditorForm : Form
     private void deviceGrid_SelectionChanged(object sender, EventArgs e)
     {
         _selectedDevice = deviceGrid.CurrentRow == null ? null : deviceGrid.CurrentRow.DataBoundItem as MiWiDevice;
-        button3.Enabled = _selectedDevice != null;
+        addButton.Enabled = _selectedDevice != null;
     }
 
     /// <summary>
@@ -141,8 +141,8 @@ public sealed class DeviceAliasEditorForm : Form
     private void ShowChannels()
     {
         DeviceAlias alias = GetSelectedAlias();
-        listBox1.DataSource = alias == null ? null : alias.ChannelUnits;
-        listBox1.DisplayMember = "ChannelName";
+        channelListBox.DataSource = alias == null ? null : alias.ChannelUnits;
+        channelListBox.DisplayMember = "ChannelName";
         ShowUnits();
     }
 
@@ -156,24 +156,24 @@ public sealed class DeviceAliasEditorForm : Form
     /// </summary>
     private void ShowUnits()
     {
-        ChannelUnit channel = listBox1.SelectedItem as ChannelUnit;
-        comboBox1.DataSource = channel == null ? null : channel.Units;
-        comboBox1.DisplayMember = "Label";
+        ChannelUnit channel = channelListBox.SelectedItem as ChannelUnit;
+        unitComboBox.DataSource = channel == null ? null : channel.Units;
+        unitComboBox.DisplayMember = "Label";
         if (channel != null)
-            comboBox1.SelectedItem = channel.Units.FirstOrDefault(unit => unit.Base == channel.DisplayUnit);
-        comboBox1.Enabled = channel != null;
+            unitComboBox.SelectedItem = channel.Units.FirstOrDefault(unit => unit.Base == channel.DisplayUnit);
+        unitComboBox.Enabled = channel != null;
     }
 
-    private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
+    private void channelListBox_SelectedIndexChanged(object sender, EventArgs e)
     {
         ShowUnits();
     }
 
-    private void comboBox1_SelectionChangeCommitted(object sender, EventArgs e)
+    private void unitComboBox_SelectionChangeCommitted(object sender, EventArgs e)
     {
-        ChannelUnit channel = listBox1.SelectedItem as ChannelUnit;
-        if (channel != null && comboBox1.SelectedItem != null)
-            channel.SelectedUnit = (Unit)comboBox1.SelectedItem;
+        ChannelUnit channel = channelListBox.SelectedItem as ChannelUnit;
+        if (channel != null && unitComboBox.SelectedItem != null)
+            channel.SelectedUnit = (Unit)unitComboBox.SelectedItem;
     }
 
     /// <summary>
@@ -196,60 +196,60 @@ public sealed class DeviceAliasEditorForm : Form
     private void InitializeComponent()
     {
         buttonPanel = new Panel();
-        button1 = new Button();
-        button2 = new Button();
-        groupBox1 = new GroupBox();
+        okButton = new Button();
+        cancelButton = new Button();
+        loggerGroupBox = new GroupBox();
         deviceGrid = new DataGridView();
         deviceColumn1 = new DataGridViewTextBoxColumn();
         deviceColumn2 = new DataGridViewTextBoxColumn();
-        button3 = new Button();
-        groupBox2 = new GroupBox();
+        addButton = new Button();
+        aliasGroupBox = new GroupBox();
         aliasGrid = new DataGridView();
         aliasColumn1 = new DataGridViewTextBoxColumn();
         aliasColumn2 = new DataGridViewTextBoxColumn();
-        button4 = new Button();
-        button5 = new Button();
-        groupBox3 = new GroupBox();
-        listBox1 = new ListBox();
-        label1 = new Label();
-        comboBox1 = new ComboBox();
+        renameButton = new Button();
+        removeButton = new Button();
+        unitGroupBox = new GroupBox();
+        channelListBox = new ListBox();
+        unitLabel = new Label();
+        unitComboBox = new ComboBox();
         buttonPanel.SuspendLayout();
-        groupBox1.SuspendLayout();
+        loggerGroupBox.SuspendLayout();
         ((ISupportInitialize)deviceGrid).BeginInit();
-        groupBox2.SuspendLayout();
+        aliasGroupBox.SuspendLayout();
         ((ISupportInitialize)aliasGrid).BeginInit();
-        groupBox3.SuspendLayout();
+        unitGroupBox.SuspendLayout();
         SuspendLayout();
         // 
         // buttonPanel
         // 
-        buttonPanel.Controls.Add(button1);
-        buttonPanel.Controls.Add(button2);
+        buttonPanel.Controls.Add(okButton);
+        buttonPanel.Controls.Add(cancelButton);
         buttonPanel.Dock = DockStyle.Bottom;
         buttonPanel.Location = new Point(0, 330);
         buttonPanel.Size = new Size(684, 36);
         // 
-        // button1
+        // okButton
         // 
-        button1.Location = new Point(515, 7);
-        button1.Size = new Size(75, 23);
-        button1.Text = "OK";
-        button1.Click += okButton_Click;
+        okButton.Location = new Point(515, 7);
+        okButton.Size = new Size(75, 23);
+        okButton.Text = "OK";
+        okButton.Click += okButton_Click;
         // 
-        // button2
+        // cancelButton
         // 
-        button2.DialogResult = DialogResult.Cancel;
-        button2.Location = new Point(597, 7);
-        button2.Size = new Size(75, 23);
-        button2.Text = "Cancel";
+        cancelButton.DialogResult = DialogResult.Cancel;
+        cancelButton.Location = new Point(597, 7);
+        cancelButton.Size = new Size(75, 23);
+        cancelButton.Text = "Cancel";
         // 
-        // groupBox1
+        // loggerGroupBox
         // 
-        groupBox1.Controls.Add(deviceGrid);
-        groupBox1.Controls.Add(button3);
-        groupBox1.Location = new Point(12, 12);
-        groupBox1.Size = new Size(220, 312);
-        groupBox1.Text = "Loggers";
+        loggerGroupBox.Controls.Add(deviceGrid);
+        loggerGroupBox.Controls.Add(addButton);
+        loggerGroupBox.Location = new Point(12, 12);
+        loggerGroupBox.Size = new Size(220, 312);
+        loggerGroupBox.Text = "Loggers";
         // 
         // deviceGrid
         // 
@@ -275,22 +275,22 @@ public sealed class DeviceAliasEditorForm : Form
         deviceColumn2.DataPropertyName = "SerialNumber";
         deviceColumn2.HeaderText = "Serial";
         // 
-        // button3
+        // addButton
         // 
-        button3.Enabled = false;
-        button3.Location = new Point(6, 281);
-        button3.Size = new Size(208, 23);
-        button3.Text = "Add alias";
-        button3.Click += addButton_Click;
+        addButton.Enabled = false;
+        addButton.Location = new Point(6, 281);
+        addButton.Size = new Size(208, 23);
+        addButton.Text = "Add alias";
+        addButton.Click += addButton_Click;
         // 
-        // groupBox2
+        // aliasGroupBox
         // 
-        groupBox2.Controls.Add(aliasGrid);
-        groupBox2.Controls.Add(button4);
-        groupBox2.Controls.Add(button5);
-        groupBox2.Location = new Point(238, 12);
-        groupBox2.Size = new Size(220, 312);
-        groupBox2.Text = "Aliases";
+        aliasGroupBox.Controls.Add(aliasGrid);
+        aliasGroupBox.Controls.Add(renameButton);
+        aliasGroupBox.Controls.Add(removeButton);
+        aliasGroupBox.Location = new Point(238, 12);
+        aliasGroupBox.Size = new Size(220, 312);
+        aliasGroupBox.Text = "Aliases";
         // 
         // aliasGrid
         // 
@@ -316,56 +316,56 @@ public sealed class DeviceAliasEditorForm : Form
         aliasColumn2.DataPropertyName = "Alias";
         aliasColumn2.HeaderText = "Alias";
         // 
-        // button4
+        // renameButton
         // 
-        button4.Location = new Point(6, 281);
-        button4.Size = new Size(100, 23);
-        button4.Text = "Rename";
-        button4.Click += renameButton_Click;
+        renameButton.Location = new Point(6, 281);
+        renameButton.Size = new Size(100, 23);
+        renameButton.Text = "Rename";
+        renameButton.Click += renameButton_Click;
         // 
-        // button5
+        // removeButton
         // 
-        button5.Location = new Point(114, 281);
-        button5.Size = new Size(100, 23);
-        button5.Text = "Remove";
-        button5.Click += removeButton_Click;
+        removeButton.Location = new Point(114, 281);
+        removeButton.Size = new Size(100, 23);
+        removeButton.Text = "Remove";
+        removeButton.Click += removeButton_Click;
         // 
-        // groupBox3
+        // unitGroupBox
         // 
-        groupBox3.Controls.Add(listBox1);
-        groupBox3.Controls.Add(label1);
-        groupBox3.Controls.Add(comboBox1);
-        groupBox3.Location = new Point(464, 12);
-        groupBox3.Size = new Size(208, 312);
-        groupBox3.Text = "Channel units";
+        unitGroupBox.Controls.Add(channelListBox);
+        unitGroupBox.Controls.Add(unitLabel);
+        unitGroupBox.Controls.Add(unitComboBox);
+        unitGroupBox.Location = new Point(464, 12);
+        unitGroupBox.Size = new Size(208, 312);
+        unitGroupBox.Text = "Channel units";
         // 
-        // listBox1
+        // channelListBox
         // 
-        listBox1.Location = new Point(6, 19);
-        listBox1.Size = new Size(196, 225);
-        listBox1.SelectedIndexChanged += listBox1_SelectedIndexChanged;
+        channelListBox.Location = new Point(6, 19);
+        channelListBox.Size = new Size(196, 225);
+        channelListBox.SelectedIndexChanged += channelListBox_SelectedIndexChanged;
         // 
-        // label1
+        // unitLabel
         // 
-        label1.AutoSize = true;
-        label1.Location = new Point(6, 258);
-        label1.Text = "Display unit:";
+        unitLabel.AutoSize = true;
+        unitLabel.Location = new Point(6, 258);
+        unitLabel.Text = "Display unit:";
         // 
-        // comboBox1
+        // unitComboBox
         // 
-        comboBox1.DropDownStyle = ComboBoxStyle.DropDownList;
-        comboBox1.Location = new Point(6, 281);
-        comboBox1.Size = new Size(196, 21);
-        comboBox1.SelectionChangeCommitted += comboBox1_SelectionChangeCommitted;
+        unitComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+        unitComboBox.Location = new Point(6, 281);
+        unitComboBox.Size = new Size(196, 21);
+        unitComboBox.SelectionChangeCommitted += unitComboBox_SelectionChangeCommitted;
         // 
         // DeviceAliasEditorForm
         // 
-        AcceptButton = button1;
-        CancelButton = button2;
+        AcceptButton = okButton;
+        CancelButton = cancelButton;
         ClientSize = new Size(684, 366);
-        Controls.Add(groupBox1);
-        Controls.Add(groupBox2);
-        Controls.Add(groupBox3);
+        Controls.Add(loggerGroupBox);
+        Controls.Add(aliasGroupBox);
+        Controls.Add(unitGroupBox);
         Controls.Add(buttonPanel);
         FormBorderStyle = FormBorderStyle.FixedDialog;
         MaximizeBox = false;
@@ -374,12 +374,12 @@ public sealed class DeviceAliasEditorForm : Form
         StartPosition = FormStartPosition.CenterParent;
         Text = "Device aliases";
         buttonPanel.ResumeLayout(false);
-        groupBox1.ResumeLayout(false);
+        loggerGroupBox.ResumeLayout(false);
         ((ISupportInitialize)deviceGrid).EndInit();
-        groupBox2.ResumeLayout(false);
+        aliasGroupBox.ResumeLayout(false);
         ((ISupportInitialize)aliasGrid).EndInit();
-        groupBox3.ResumeLayout(false);
-        groupBox3.PerformLayout();
+        unitGroupBox.ResumeLayout(false);
+        unitGroupBox.PerformLayout();
         ResumeLayout(false);
     }
 

@@ -8,21 +8,21 @@ public sealed class DeviceSelectionForm : Form
 {
     private string[] _items;
     private IContainer components;
-    private Panel panel1;
-    private Button button1;
-    private Button button2;
-    private DataGridView dataGridView1;
-    private TextBox textBox1;
-    private TextBox textBox2;
-    private Label label1;
-    private Label label2;
-    private Label label3;
-    private Label label4;
-    private TextBox textBox3;
+    private Panel buttonPanel;
+    private Button okButton;
+    private Button cancelButton;
+    private DataGridView tokenGrid;
+    private TextBox folderPatternTextBox;
+    private TextBox filePatternTextBox;
+    private Label folderPatternLabel;
+    private Label filePatternLabel;
+    private Label downloadFolderLabel;
+    private Label examplePathLabel;
+    private TextBox downloadFolderTextBox;
     private Label label5;
     private Label label6;
     private Label label7;
-    private TextBox textBox4;
+    private TextBox examplePathTextBox;
     private Label label8;
     private TextBox textBox5;
     private Label label9;
@@ -32,9 +32,9 @@ public sealed class DeviceSelectionForm : Form
     private Label label12;
     private TextBox textBox7;
     private Label label13;
-    private DataGridViewTextBoxColumn column1;
-    private DataGridViewTextBoxColumn column2;
-    private DataGridViewTextBoxColumn column3;
+    private DataGridViewTextBoxColumn tokenColumn;
+    private DataGridViewTextBoxColumn meaningColumn;
+    private DataGridViewTextBoxColumn exampleColumn;
     private CheckBox checkBox1;
     private CheckBox checkBox2;
     private CheckBox checkBox3;
@@ -58,24 +58,24 @@ public sealed class DeviceSelectionForm : Form
             "%TIME%", "Start time", "08-30-00",
         };
         for (int i = 0; i < _items.Length; i += 3)
-            dataGridView1.Rows.Add(_items[i], _items[i + 1], _items[i + 2]);
+            tokenGrid.Rows.Add(_items[i], _items[i + 1], _items[i + 2]);
     }
 
     public string TemplateFormatDir
     {
-        get { return textBox1.Text; }
-        set { textBox1.Text = value; }
+        get { return folderPatternTextBox.Text; }
+        set { folderPatternTextBox.Text = value; }
     }
 
     public string TemplateFormatFile
     {
-        get { return textBox2.Text; }
-        set { textBox2.Text = value; }
+        get { return filePatternTextBox.Text; }
+        set { filePatternTextBox.Text = value; }
     }
 
     public string DownloadDirectory
     {
-        set { textBox3.Text = value; }
+        set { downloadFolderTextBox.Text = value; }
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public sealed class DeviceSelectionForm : Form
         string path;
         try
         {
-            path = Path.Combine(textBox3.Text, TemplateFormatDir, TemplateFormatFile);
+            path = Path.Combine(downloadFolderTextBox.Text, TemplateFormatDir, TemplateFormatFile);
         }
         catch (ArgumentException)
         {
@@ -94,147 +94,147 @@ public sealed class DeviceSelectionForm : Form
         }
         for (int i = 0; i < _items.Length; i += 3)
             path = path.Replace(_items[i], _items[i + 2]);
-        textBox4.Text = path;
+        examplePathTextBox.Text = path;
     }
 
     private void InitializeComponent()
     {
-        dataGridView1 = new DataGridView();
-        column1 = new DataGridViewTextBoxColumn();
-        column2 = new DataGridViewTextBoxColumn();
-        column3 = new DataGridViewTextBoxColumn();
-        label1 = new Label();
-        textBox1 = new TextBox();
-        label2 = new Label();
-        textBox2 = new TextBox();
-        label3 = new Label();
-        textBox3 = new TextBox();
-        label4 = new Label();
-        textBox4 = new TextBox();
-        panel1 = new Panel();
-        button1 = new Button();
-        button2 = new Button();
-        ((ISupportInitialize)dataGridView1).BeginInit();
-        panel1.SuspendLayout();
+        tokenGrid = new DataGridView();
+        tokenColumn = new DataGridViewTextBoxColumn();
+        meaningColumn = new DataGridViewTextBoxColumn();
+        exampleColumn = new DataGridViewTextBoxColumn();
+        folderPatternLabel = new Label();
+        folderPatternTextBox = new TextBox();
+        filePatternLabel = new Label();
+        filePatternTextBox = new TextBox();
+        downloadFolderLabel = new Label();
+        downloadFolderTextBox = new TextBox();
+        examplePathLabel = new Label();
+        examplePathTextBox = new TextBox();
+        buttonPanel = new Panel();
+        okButton = new Button();
+        cancelButton = new Button();
+        ((ISupportInitialize)tokenGrid).BeginInit();
+        buttonPanel.SuspendLayout();
         SuspendLayout();
         // 
-        // dataGridView1
+        // tokenGrid
         // 
-        dataGridView1.AllowUserToAddRows = false;
-        dataGridView1.AllowUserToDeleteRows = false;
-        dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
-        dataGridView1.Columns.AddRange(new DataGridViewColumn[] { column1, column2, column3 });
-        dataGridView1.Location = new Point(12, 12);
-        dataGridView1.ReadOnly = true;
-        dataGridView1.RowHeadersVisible = false;
-        dataGridView1.Size = new Size(400, 120);
+        tokenGrid.AllowUserToAddRows = false;
+        tokenGrid.AllowUserToDeleteRows = false;
+        tokenGrid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+        tokenGrid.Columns.AddRange(new DataGridViewColumn[] { tokenColumn, meaningColumn, exampleColumn });
+        tokenGrid.Location = new Point(12, 12);
+        tokenGrid.ReadOnly = true;
+        tokenGrid.RowHeadersVisible = false;
+        tokenGrid.Size = new Size(400, 120);
         // 
-        // column1
+        // tokenColumn
         // 
-        column1.HeaderText = "Token";
+        tokenColumn.HeaderText = "Token";
         // 
-        // column2
+        // meaningColumn
         // 
-        column2.HeaderText = "Meaning";
+        meaningColumn.HeaderText = "Meaning";
         // 
-        // column3
+        // exampleColumn
         // 
-        column3.HeaderText = "Example";
+        exampleColumn.HeaderText = "Example";
         // 
-        // label1
+        // folderPatternLabel
         // 
-        label1.AutoSize = true;
-        label1.Location = new Point(12, 142);
-        label1.Text = "Folder pattern:";
+        folderPatternLabel.AutoSize = true;
+        folderPatternLabel.Location = new Point(12, 142);
+        folderPatternLabel.Text = "Folder pattern:";
         // 
-        // textBox1
+        // folderPatternTextBox
         // 
-        textBox1.Location = new Point(120, 139);
-        textBox1.Size = new Size(292, 20);
-        textBox1.TextChanged += pattern_TextChanged;
+        folderPatternTextBox.Location = new Point(120, 139);
+        folderPatternTextBox.Size = new Size(292, 20);
+        folderPatternTextBox.TextChanged += pattern_TextChanged;
         // 
-        // label2
+        // filePatternLabel
         // 
-        label2.AutoSize = true;
-        label2.Location = new Point(12, 168);
-        label2.Text = "File pattern:";
+        filePatternLabel.AutoSize = true;
+        filePatternLabel.Location = new Point(12, 168);
+        filePatternLabel.Text = "File pattern:";
         // 
-        // textBox2
+        // filePatternTextBox
         // 
-        textBox2.Location = new Point(120, 165);
-        textBox2.Size = new Size(292, 20);
-        textBox2.TextChanged += pattern_TextChanged;
+        filePatternTextBox.Location = new Point(120, 165);
+        filePatternTextBox.Size = new Size(292, 20);
+        filePatternTextBox.TextChanged += pattern_TextChanged;
         // 
-        // label3
+        // downloadFolderLabel
         // 
-        label3.AutoSize = true;
-        label3.Location = new Point(12, 194);
-        label3.Text = "Download folder:";
+        downloadFolderLabel.AutoSize = true;
+        downloadFolderLabel.Location = new Point(12, 194);
+        downloadFolderLabel.Text = "Download folder:";
         // 
-        // textBox3
+        // downloadFolderTextBox
         // 
-        textBox3.Location = new Point(120, 191);
-        textBox3.ReadOnly = true;
-        textBox3.Size = new Size(292, 20);
-        textBox3.TextChanged += pattern_TextChanged;
+        downloadFolderTextBox.Location = new Point(120, 191);
+        downloadFolderTextBox.ReadOnly = true;
+        downloadFolderTextBox.Size = new Size(292, 20);
+        downloadFolderTextBox.TextChanged += pattern_TextChanged;
         // 
-        // label4
+        // examplePathLabel
         // 
-        label4.AutoSize = true;
-        label4.Location = new Point(12, 220);
-        label4.Text = "Example path:";
+        examplePathLabel.AutoSize = true;
+        examplePathLabel.Location = new Point(12, 220);
+        examplePathLabel.Text = "Example path:";
         // 
-        // textBox4
+        // examplePathTextBox
         // 
-        textBox4.Location = new Point(120, 217);
-        textBox4.ReadOnly = true;
-        textBox4.Size = new Size(292, 20);
+        examplePathTextBox.Location = new Point(120, 217);
+        examplePathTextBox.ReadOnly = true;
+        examplePathTextBox.Size = new Size(292, 20);
         // 
-        // panel1
+        // buttonPanel
         // 
-        panel1.Controls.Add(button1);
-        panel1.Controls.Add(button2);
-        panel1.Dock = DockStyle.Bottom;
-        panel1.Location = new Point(0, 246);
-        panel1.Size = new Size(424, 36);
+        buttonPanel.Controls.Add(okButton);
+        buttonPanel.Controls.Add(cancelButton);
+        buttonPanel.Dock = DockStyle.Bottom;
+        buttonPanel.Location = new Point(0, 246);
+        buttonPanel.Size = new Size(424, 36);
         // 
-        // button1
+        // okButton
         // 
-        button1.DialogResult = DialogResult.OK;
-        button1.Location = new Point(256, 7);
-        button1.Size = new Size(75, 23);
-        button1.Text = "OK";
+        okButton.DialogResult = DialogResult.OK;
+        okButton.Location = new Point(256, 7);
+        okButton.Size = new Size(75, 23);
+        okButton.Text = "OK";
         // 
-        // button2
+        // cancelButton
         // 
-        button2.DialogResult = DialogResult.Cancel;
-        button2.Location = new Point(337, 7);
-        button2.Size = new Size(75, 23);
-        button2.Text = "Cancel";
+        cancelButton.DialogResult = DialogResult.Cancel;
+        cancelButton.Location = new Point(337, 7);
+        cancelButton.Size = new Size(75, 23);
+        cancelButton.Text = "Cancel";
         // 
         // DeviceSelectionForm
         // 
-        AcceptButton = button1;
-        CancelButton = button2;
+        AcceptButton = okButton;
+        CancelButton = cancelButton;
         ClientSize = new Size(424, 282);
-        Controls.Add(dataGridView1);
-        Controls.Add(label1);
-        Controls.Add(textBox1);
-        Controls.Add(label2);
-        Controls.Add(textBox2);
-        Controls.Add(label3);
-        Controls.Add(textBox3);
-        Controls.Add(label4);
-        Controls.Add(textBox4);
-        Controls.Add(panel1);
+        Controls.Add(tokenGrid);
+        Controls.Add(folderPatternLabel);
+        Controls.Add(folderPatternTextBox);
+        Controls.Add(filePatternLabel);
+        Controls.Add(filePatternTextBox);
+        Controls.Add(downloadFolderLabel);
+        Controls.Add(downloadFolderTextBox);
+        Controls.Add(examplePathLabel);
+        Controls.Add(examplePathTextBox);
+        Controls.Add(buttonPanel);
         FormBorderStyle = FormBorderStyle.FixedDialog;
         MaximizeBox = false;
         MinimizeBox = false;
         ShowInTaskbar = false;
         StartPosition = FormStartPosition.CenterParent;
         Text = "Autosave format";
-        ((ISupportInitialize)dataGridView1).EndInit();
-        panel1.ResumeLayout(false);
+        ((ISupportInitialize)tokenGrid).EndInit();
+        buttonPanel.ResumeLayout(false);
         ResumeLayout(false);
         PerformLayout();
     }

@@ -63,7 +63,7 @@ public partial class TextViewerForm
         this.Controls.Add(this.okButton);
         this.Controls.Add(this.burnoutRTB);
         this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-        this.Name = "z";
+        this.Name = "TextViewerForm";
         this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
         this.Text = "Burnout Diagnostics";
         this.ResumeLayout(false);

@@ -30,7 +30,7 @@ public class AliasTests
                 editor =>
                 {
                     SetUnit(editor, "LabTag", 0, UnitBase.Fahrenheit);
-                    TestSupport.Get<Button>(editor, "button1").PerformClick();
+                    TestSupport.Get<Button>(editor, "okButton").PerformClick();
                 });
             TestSupport.PumpUntil(() => server.Has("DeviceAppeared", "FreezerTag", call => call.Channels == 1) && server.Has("DeviceAppeared", "LabTag", call => call.Channels == 2));
 
@@ -69,8 +69,8 @@ public class AliasTests
                 editor =>
                 {
                     SelectAlias(editor, "LabTag");
-                    TestSupport.Get<Button>(editor, "button5").PerformClick();
-                    TestSupport.Get<Button>(editor, "button1").PerformClick();
+                    TestSupport.Get<Button>(editor, "removeButton").PerformClick();
+                    TestSupport.Get<Button>(editor, "okButton").PerformClick();
                 });
             TestSupport.PumpUntil(() => server.Has("DeviceRemoved", "LabTag", call => true));
             Assert.False(server.Has("DeviceRemoved", "FreezerTag", call => true));
@@ -94,7 +94,7 @@ public class AliasTests
                 editor =>
                 {
                     Assert.Equal(new[] { "DockTag" }, TestSupport.Get<BindingList<DeviceAlias>>(editor, "_aliases").Select(alias => alias.Alias));
-                    TestSupport.Get<Button>(editor, "button1").PerformClick();
+                    TestSupport.Get<Button>(editor, "okButton").PerformClick();
                 });
 
             // Cancel drops a new alias and a unit change of a stored one.
@@ -103,7 +103,7 @@ public class AliasTests
                 editor =>
                 {
                     SetUnit(editor, "DockTag", 0, UnitBase.Fahrenheit);
-                    TestSupport.Get<Button>(editor, "button2").PerformClick();
+                    TestSupport.Get<Button>(editor, "cancelButton").PerformClick();
                 });
 
             foreach (DeviceAlias[] aliases in new[] { DeviceAliasStore.GetAliases().ToArray(), scope.ReadAfterRestart() })
@@ -137,7 +137,7 @@ public class AliasTests
     {
         DataGridView devices = TestSupport.Get<DataGridView>(editor, "deviceGrid");
         devices.CurrentCell = devices.Rows.Cast<DataGridViewRow>().First(row => ((VelleNix.MiWiDevice)row.DataBoundItem).SerialNumber == serialNumber).Cells[0];
-        TestSupport.ClickLater(editor, "button3");
+        TestSupport.ClickLater(editor, "addButton");
     }
 
     private static void SelectAlias(Form editor, string alias)
@@ -152,10 +152,10 @@ public class AliasTests
     private static void SetUnit(Form editor, string alias, int channel, UnitBase unit)
     {
         SelectAlias(editor, alias);
-        TestSupport.Get<ListBox>(editor, "listBox1").SelectedIndex = channel;
-        ComboBox units = TestSupport.Get<ComboBox>(editor, "comboBox1");
+        TestSupport.Get<ListBox>(editor, "channelListBox").SelectedIndex = channel;
+        ComboBox units = TestSupport.Get<ComboBox>(editor, "unitComboBox");
         units.SelectedItem = units.Items.Cast<Unit>().First(item => item.Base == unit);
-        TestSupport.Call(editor, "comboBox1_SelectionChangeCommitted", units, EventArgs.Empty);
+        TestSupport.Call(editor, "unitComboBox_SelectionChangeCommitted", units, EventArgs.Empty);
     }
 
     /// <summary>

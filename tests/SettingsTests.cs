@@ -128,9 +128,9 @@ public class SettingsTests
                 format =>
                 {
                     // The example path is made of the tokens' examples.
-                    Assert.Equal(Path.Combine(autosave, "1000001", "Freezer 2024-01-31 08-30-00"), TestSupport.Get<TextBox>(format, "textBox4").Text);
-                    TestSupport.Get<TextBox>(format, "textBox1").Text = "%ID%";
-                    TestSupport.Get<Button>(format, "button2").PerformClick();
+                    Assert.Equal(Path.Combine(autosave, "1000001", "Freezer 2024-01-31 08-30-00"), TestSupport.Get<TextBox>(format, "examplePathTextBox").Text);
+                    TestSupport.Get<TextBox>(format, "folderPatternTextBox").Text = "%ID%";
+                    TestSupport.Get<Button>(format, "cancelButton").PerformClick();
                 },
                 settings =>
                 {
@@ -139,9 +139,9 @@ public class SettingsTests
                 },
                 format =>
                 {
-                    TestSupport.Get<TextBox>(format, "textBox1").Text = "%SERIAL%-%DATE%";
-                    TestSupport.Get<TextBox>(format, "textBox2").Text = "%ID%";
-                    TestSupport.Get<Button>(format, "button1").PerformClick();
+                    TestSupport.Get<TextBox>(format, "folderPatternTextBox").Text = "%SERIAL%-%DATE%";
+                    TestSupport.Get<TextBox>(format, "filePatternTextBox").Text = "%ID%";
+                    TestSupport.Get<Button>(format, "okButton").PerformClick();
                 },
                 TestSupport.Click("btnOk"));
             Assert.Equal("%SERIAL%-%DATE%", Settings.Default.AutosaveFormatDir);
@@ -205,7 +205,7 @@ public class SettingsTests
             if (taken)
                 TestSupport.Answering(() => form.ShowDialog(), Password(old, password, confirm));
             else
-                TestSupport.Answering(() => form.ShowDialog(), Password(old, password, confirm), TestSupport.Reply(DialogResult.OK), TestSupport.Click("button2"));
+                TestSupport.Answering(() => form.ShowDialog(), Password(old, password, confirm), TestSupport.Reply(DialogResult.OK), TestSupport.Click("cancelButton"));
         }
         Assert.Equal((taken ? "a" : "secret").GetMD5Hash(), Settings.Default.AdminPassword);
         TestSupport.ResetSettings();
@@ -234,10 +234,10 @@ public class SettingsTests
         return form =>
         {
             if (old != null)
-                TestSupport.Get<TextBox>(form, "firstTextBox").Text = old;
-            TestSupport.Get<TextBox>(form, "secondTextBox").Text = password;
-            TestSupport.Get<TextBox>(form, "thirdTextBox").Text = confirm;
-            TestSupport.ClickLater(form, "button1");
+                TestSupport.Get<TextBox>(form, "oldPasswordTextBox").Text = old;
+            TestSupport.Get<TextBox>(form, "newPasswordTextBox").Text = password;
+            TestSupport.Get<TextBox>(form, "confirmPasswordTextBox").Text = confirm;
+            TestSupport.ClickLater(form, "okButton");
         };
     }
 
