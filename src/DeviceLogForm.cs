@@ -54,14 +54,8 @@ public sealed partial class DeviceLogForm : Form
             // time.
             String timestamp = time.ToShortDateString() + ResourceStrings.LookupString(843913402) +
                          time.ToShortTimeString() + ResourceStrings.LookupString(843919867);
-            String[] parts = new String[5];
-            parts[0] = ResourceStrings.LookupString(843931071);
-            parts[1] = temp.ID;
-            parts[2] = ResourceStrings.LookupString(843930951);
-            parts[3] = temp.SerialNumber;
-            parts[4] = ResourceStrings.LookupString(843922992);
-            String deviceText;
-            deviceText = string.Concat(parts);
+            String deviceText = ResourceStrings.LookupString(843931071) + temp.ID + ResourceStrings.LookupString(843930951) +
+                temp.SerialNumber + ResourceStrings.LookupString(843922992);
 
             // Started, Completed and every other status each write a different suffix. Any status
             // not named here counts as unfinished.

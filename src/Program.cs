@@ -62,8 +62,7 @@ internal static partial class AliasSyncWorker
         try
         {
             DeviceAliasStore.GetDeviceAliases().ListChanged += aliases_ListChanged;
-            IPCDataSentClient ipc = new IPCDataSentClient();
-            _ipcClient = ipc;
+            _ipcClient = new IPCDataSentClient();
 
             _dataMonitorThread = new Thread(DataMonitorThread);
             _dataMonitorThread.IsBackground = true;

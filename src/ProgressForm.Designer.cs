@@ -155,14 +155,11 @@ public partial class ProgressForm : Form
     /// <summary>
     /// Open the progress window and show it until it is closed
     /// </summary>
-    /// <param name="filePath"></param>
+    /// <param name="title"></param>
     /// <param name="max"></param>
-    public static void ShowProgress(string filePath, int max)
+    public static void ShowProgress(string title, int max)
     {
-        string boxtext = filePath;
-        int progressMaximum = max;
-
-        SetCurrentForm(new ProgressForm(boxtext, progressMaximum));
+        SetCurrentForm(new ProgressForm(title, max));
         // Running is reported while the window is shown: a worker that waits for it may then
         // set the progress, which is lost while the window has no handle yet.
         GetCurrentForm().Shown += delegate { SetRunning(true); };

@@ -761,9 +761,7 @@ public sealed class SettingsForm : Form
     /// </summary>
     private void cbBattery_CheckedChanged(object sender, EventArgs e)
     {
-        DomainUpDown pct = this.cmbBattery;
-        Label lbl = this.lblPercent;
-        pct.Enabled = lbl.Enabled = cbBattery.Checked;
+        this.cmbBattery.Enabled = this.lblPercent.Enabled = cbBattery.Checked;
         btnApply.Enabled = true;
     }
 

@@ -49,19 +49,14 @@ public sealed class TimedProgressForm : ProgressForm
 
     public static void ShowProgress(string title, int max, int time)
     {
-        string titleCopy = title;
-        int maxCopy = max;
-        int secCopy = time;
-        SetCurrentForm(new TimedProgressForm(titleCopy, maxCopy, secCopy));
+        SetCurrentForm(new TimedProgressForm(title, max, time));
         // Blocks until the form closes, and the form registered as current is the one shown.
         GetCurrentForm().ShowDialog();
     }
 
     public static void ShowProgress2(string title, int max)
     {
-        string copy = title;
-        int copyMax = max;
-        SetCurrentForm(new TimedProgressForm(copy, copyMax, 5000));
+        SetCurrentForm(new TimedProgressForm(title, max, 5000));
         GetCurrentForm().ShowDialog();
     }
 

@@ -92,8 +92,7 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
     /// <returns>Pointer to the Instrument Status window.</returns>
     IntPtr FindStatusWindow()
     {
-        String className = null;
-        return FindWindow(className, statusWindowTitle);
+        return FindWindow(null, statusWindowTitle);
     }
 
     /// <summary>
