@@ -20,7 +20,7 @@ public sealed partial class DeviceLogForm : Form
         Close();
     }
 
-    internal void AppendRevisionInfo(String s, ModelRevision mr)
+    internal void AppendRevisionInfo(String serialNumber, ModelRevision modelRevision)
     {
         String timestamp;
         DateTime now = DateTime.Now;
@@ -29,8 +29,8 @@ public sealed partial class DeviceLogForm : Form
         // passed in.
         timestamp = now.ToShortDateString() + ResourceStrings.LookupString(843913402) +
             now.ToShortTimeString() + ResourceStrings.LookupString(843931099);
-        logTextBox.Text = logTextBox.Text + timestamp + ResourceStrings.LookupString(843931105) + s +
-            ResourceStrings.LookupString(843931123) + mr + ResourceStrings.LookupString(843931020);
+        logTextBox.Text = logTextBox.Text + timestamp + ResourceStrings.LookupString(843931105) + serialNumber +
+            ResourceStrings.LookupString(843931123) + modelRevision + ResourceStrings.LookupString(843931020);
     }
     
     internal void AppendDevice(MiWiDevice device, DateTime time)
@@ -48,27 +48,27 @@ public sealed partial class DeviceLogForm : Form
         if (devices == null)
             return;
 
-        foreach (MiWiDevice temp in devices)
+        foreach (MiWiDevice device in devices)
         {
             // Every device in one call gets the same time passed in by the caller, not the current
             // time.
             String timestamp = time.ToShortDateString() + ResourceStrings.LookupString(843913402) +
                          time.ToShortTimeString() + ResourceStrings.LookupString(843919867);
-            String deviceText = ResourceStrings.LookupString(843931071) + temp.ID + ResourceStrings.LookupString(843930951) +
-                temp.SerialNumber + ResourceStrings.LookupString(843922992);
+            String deviceText = ResourceStrings.LookupString(843931071) + device.ID + ResourceStrings.LookupString(843930951) +
+                device.SerialNumber + ResourceStrings.LookupString(843922992);
 
             // Started, Completed and every other status each write a different suffix. Any status
             // not named here counts as unfinished.
-            if (temp.OnlineStatus == enumDeviceOnlineStatus.Started)
+            if (device.OnlineStatus == enumDeviceOnlineStatus.Started)
             {
                 logTextBox.Text = logTextBox.Text + timestamp + deviceText + ResourceStrings.LookupString(843930957);
             }
-            else if (temp.OnlineStatus == enumDeviceOnlineStatus.Completed)
+            else if (device.OnlineStatus == enumDeviceOnlineStatus.Completed)
             {
                 logTextBox.Text = logTextBox.Text + timestamp + ResourceStrings.LookupString(843930981) + deviceText + ResourceStrings.LookupString(843930881);
                 // A battery below 10 takes priority. The out-of-range warning is added only when
                 // the battery is not low and the setting is on.
-                if (temp.PowerStatus.BatteryLife < 10)
+                if (device.PowerStatus.BatteryLife < 10)
                     logTextBox.Text += ResourceStrings.LookupString(843930902);
                 else if (CalvaRa.Properties.Settings.Default.WarningOutOfRange)
                     logTextBox.Text += ResourceStrings.LookupString(843930845);

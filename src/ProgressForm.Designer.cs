@@ -16,10 +16,10 @@ public partial class ProgressForm : Form
 
     private static ProgressForm progressWindow = null;
 
-    private static bool oneCanBeOpen;
+    private static bool running;
 
-    private static MethodInvoker SuccessMethodInvoker = new MethodInvoker(SetStepSuccess);
-    private static MethodInvoker FailureMethodInvoker = new MethodInvoker(SetStepFailure);
+    private static MethodInvoker OneShortOfFullMethodInvoker = new MethodInvoker(SetOneShortOfFull);
+    private static MethodInvoker FullMethodInvoker = new MethodInvoker(SetFull);
     private static MethodInvoker CloseMethodInvoker = new MethodInvoker(CloseProgressWindow);
 
     /// <summary>
@@ -51,12 +51,12 @@ public partial class ProgressForm : Form
     /// </summary>
     public static bool IsRunning()
     {
-        return oneCanBeOpen;
+        return running;
     }
 
     private static void SetRunning(bool value)
     {
-        oneCanBeOpen = value;
+        running = value;
     }
 
     /// <summary>
@@ -69,8 +69,8 @@ public partial class ProgressForm : Form
 
         try
         {
-            GetCurrentForm().Invoke(SuccessMethodInvoker);
-            GetCurrentForm().Invoke(FailureMethodInvoker);
+            GetCurrentForm().Invoke(OneShortOfFullMethodInvoker);
+            GetCurrentForm().Invoke(FullMethodInvoker);
             GetCurrentForm().Invoke(CloseMethodInvoker);
             SetRunning(false);
         }
@@ -81,7 +81,7 @@ public partial class ProgressForm : Form
     /// <summary>
     /// Sets the bar one step short of its maximum
     /// </summary>
-    static void SetStepSuccess()
+    static void SetOneShortOfFull()
     {
         GetCurrentForm().progressBar.Value = GetCurrentForm().progressBar.Maximum - 1;
     }
@@ -89,7 +89,7 @@ public partial class ProgressForm : Form
     /// <summary>
     /// Sets the bar to its maximum
     /// </summary>
-    static void SetStepFailure()
+    static void SetFull()
     {
         GetCurrentForm().progressBar.Value = GetCurrentForm().progressBar.Maximum;
     }
