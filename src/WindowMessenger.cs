@@ -287,11 +287,8 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
         if (!IsConnected())
             return false;
 
-        bool lockTaken = false;
-        try
+        lock (queueLock)
         {
-            System.Threading.Monitor.Enter(queueLock, ref lockTaken);
-
             pendingBuffers.Add(buffer);
 
             // While a worker is running it will pick up this buffer, so only the first enqueue
@@ -301,11 +298,6 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
 
             workerRunning = true;
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.WorkerLoop));
-        }
-        finally
-        {
-            if (lockTaken)
-                System.Threading.Monitor.Exit(queueLock);
         }
         return true;
     }
@@ -320,11 +312,8 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
         if (!IsConnected())
             return false;
 
-        bool lockTaken = false;
-        try
+        lock (queueLock)
         {
-            System.Threading.Monitor.Enter(queueLock, ref lockTaken);
-
             // The list is copied into the queue as it stands now. Later changes to the caller's
             // list are not seen.
             pendingBuffers.AddRange(list.ToArray());
@@ -334,11 +323,6 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
 
             workerRunning = true;
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.WorkerLoop));
-        }
-        finally
-        {
-            if (lockTaken)
-                System.Threading.Monitor.Exit(queueLock);
         }
         return true;
     }
@@ -363,20 +347,13 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
 
             SendPending();
         }
-        bool lockTaken = false;
-        try
+        lock (queueLock)
         {
-            System.Threading.Monitor.Enter(queueLock, ref lockTaken);
             // A buffer enqueued between the check above and this lock saw this worker still
             // running and started none, so a worker is started for it here.
             workerRunning = pendingBuffers.Count > 0;
             if (workerRunning)
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.WorkerLoop));
-        }
-        finally
-        {
-            if (lockTaken)
-                System.Threading.Monitor.Exit(queueLock);
         }
     }
 
@@ -387,11 +364,8 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
 
         List<Byte> message = new List<byte>();
 
-        bool lockTaken = false;
-        try
+        lock (queueLock)
         {
-            System.Threading.Monitor.Enter(queueLock, ref lockTaken);
-
             // The leading count byte holds at most 255, so a batch takes at most 255 buffers and
             // the rest wait for the next batch. The buffers are joined with no separators, so the
             // receiver must know each one's length.
@@ -405,11 +379,6 @@ internal sealed partial class WindowMessenger : NativeWindow, IDisposable
             // The sent buffers are removed while the lock is still held, so a buffer enqueued
             // during the send is kept for the next batch and not lost.
             pendingBuffers.RemoveRange(0, count);
-        }
-        finally
-        {
-            if (lockTaken)
-                System.Threading.Monitor.Exit(queueLock);
         }
 
         started = DateTime.Now;
