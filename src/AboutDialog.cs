@@ -58,10 +58,10 @@ internal sealed partial class AboutDialog : Form
     {
         // Shown modally with this dialog as owner, so this dialog stays blocked until the viewer
         // closes.
-        TextViewerForm vc = new TextViewerForm();
-        vc.Owner = this;
-        vc.ShowDialog();
-        vc.Dispose();
+        TextViewerForm viewer = new TextViewerForm();
+        viewer.Owner = this;
+        viewer.ShowDialog();
+        viewer.Dispose();
     }
 
     #endregion

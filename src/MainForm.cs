@@ -1064,7 +1064,7 @@ public sealed partial class MainForm : Form
         this.deviceDataGridView.CellValueChanged += new DataGridViewCellEventHandler(this.deviceDataGridView_CellValueChanged);
         this.deviceDataGridView.RowsAdded += new DataGridViewRowsAddedEventHandler(this.deviceDataGridView_RowsAdded);
         this.deviceDataGridView.Scroll += new ScrollEventHandler(this.deviceDataGridView_Scroll);
-        this.deviceDataGridView.SelectionChanged += new EventHandler(this.SelectedIndexChanged);
+        this.deviceDataGridView.SelectionChanged += new EventHandler(this.deviceDataGridView_SelectionChanged);
         //
         // hiddenColumn
         //
@@ -2481,7 +2481,7 @@ public sealed partial class MainForm : Form
     /// <summary>
     /// Capture event when selection of device in list changes
     /// </summary>
-    void SelectedIndexChanged(object sender, EventArgs e)
+    void deviceDataGridView_SelectionChanged(object sender, EventArgs e)
     {
         this.UpdateButtonStates();
     }
