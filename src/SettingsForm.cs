@@ -57,7 +57,7 @@ public sealed class SettingsForm : Form
     /// <summary>
     /// Initializes the window
     /// </summary>
-    public SettingsForm(bool requireConnection)
+    public SettingsForm(bool isAdmin)
     {
         this.InitializeComponent();
 
@@ -70,8 +70,8 @@ public sealed class SettingsForm : Form
         LoadSettings();
 
         //Disable if required
-        this.btnAutosaveBrowse.Enabled = this.btnConfigAS.Enabled = this.cbSaveDataset.Enabled = requireConnection;
-        this.txtAutosaveDir.ReadOnly = !requireConnection;
+        this.btnAutosaveBrowse.Enabled = this.btnConfigAS.Enabled = this.cbSaveDataset.Enabled = isAdmin;
+        this.txtAutosaveDir.ReadOnly = !isAdmin;
         this.lblSoftwareLocation.Select();
         this.btnApply.Enabled = false;
     }
@@ -813,7 +813,7 @@ public sealed class SettingsForm : Form
         {
             this.btnApply_Click(sender, e);
         }
-        else if (!this.OptionsForm_ValidateBrowse() && !this.btnApply.Enabled)
+        else if (!this.ValidateAutosaveDir() && !this.btnApply.Enabled)
         {
             System.Windows.Forms.MessageBox.Show("Options cannot be saved, AutoSave will be disabled.", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
         }
@@ -825,7 +825,7 @@ public sealed class SettingsForm : Form
     /// <summary>
     /// Disables auto-save and returns false if the auto-save directory does not exist
     /// </summary>
-    private bool OptionsForm_ValidateBrowse()
+    private bool ValidateAutosaveDir()
     {
         allowClose = true;
         string test = this.txtAutosaveDir.Text.Trim();
